@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Keeps its GameObject alive across scene loads. Unity applies this only to root objects.
+/// </summary>
+public class DontDestroyOnLoad : MonoBehaviour
+{
+
+    void Awake()
+    {
+        DontDestroyOnLoad (this.gameObject);    
+    }
+}

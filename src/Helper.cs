@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class Helper
+{
+    /// <summary>
+    /// Splits on '_' and keeps one entry per piece; a piece that fails to parse, even an empty one,
+    /// becomes 0, so "3__5" gives 3, 0, 5.
+    /// </summary>
+    public static List<int> ParseConfigInts(string substring)
+    {
+        List<int> output = new List<int>();
+        List<string> start = substring.Split('_').ToList();
+
+        foreach (string ss in start)
+        {
+            int number = 0;
+            int.TryParse(ss, out number);
+            output.Add(number);
+        }
+        return output;
+    }
+
+    /// <summary>
+    /// Returns the next multiple of 10 strictly above the input: 23 gives 30, and 30 gives 40.
+    /// </summary>
+    public static int GetNextSafetyFloorNumber(int currentFloorNumber)
+    {
+        int roundingInt = 10 - (currentFloorNumber % 10);
+        int highestNextFloor = currentFloorNumber + roundingInt;
+
+        if (highestNextFloor == currentFloorNumber)
+        {
+            highestNextFloor = highestNextFloor + 10;
+        }
+        return highestNextFloor;
+    }
+
+    public static int GetBoostStartFloorNumber(int highscore)
+    {
+        if (highscore <= 200)
+        {
+            return 100;
+        }
+
+        float farthestFloorPercent = 0.75f;
+
+        if (highscore >= 1000)
+        {
+            farthestFloorPercent = 0.75f;
+        }
+        else
+        {
+            // Between 200 and 1000 the percent rises linearly from 0.5 to 0.75; at 600 it is
+            // 0.625.
+            int range = 800;
+            float percentRange = 1f - 0.75f;
+            float valueAtZeroFloors = 0.75f - percentRange;
+            float scaleScore = percentRange / range;
+            farthestFloorPercent = ((highscore - 200) * scaleScore) + valueAtZeroFloors;
+        }
+
+        int farthestFloorNumber = Mathf.CeilToInt(highscore * farthestFloorPercent);
+        //Find the previous safety floor down 10, as we have to generate a few floors after the farthest floor
+        int safeFloorNumber = Mathf.Min(GetNextSafetyFloorNumber(farthestFloorNumber) - 10, 1500);
+
+        return safeFloorNumber;
+    }
+}
