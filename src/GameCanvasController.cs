@@ -186,7 +186,7 @@ public class GameCanvasController : MonoBehaviour
 	void noAdsIapCallback(IAPProduct product, IAPResult result)
 	{
 		// Any other product or result changes nothing.
-		if (product == IAPProduct.remove_ads && result == IAPResult.purchased) {
+		if (product == IAPProduct.remove_ads && result == IAPResult.Success) {
 			// hide ads
 			UnlockManager.Instance.RemoveAds ();
 		}

@@ -647,7 +647,7 @@ public class GameController : MonoBehaviour
         levelCounter++;
         // levelCounter wraps around after the last text level asset. Note that the level actually
         // loaded comes from LevelsManager, not from this counter.
-        if (levelCounter >= GetComponent<LevelData>().TaldaNorTextAsset.Length)
+        if (levelCounter >= GetComponent<LevelData>().LevelTextAssets.Length)
         {
             levelCounter = 0;
         }

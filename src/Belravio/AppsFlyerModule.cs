@@ -6,7 +6,7 @@ using UnityEngine;
 
 namespace Belravio
 {
-    public class AppsFlyerModule : TrackingModule
+    public class AppsFlyerModule : TrackingModule, AnalyticsModule
     {
         const string TrackingGameObjectName = "AppsFlyerTrackerCallbacks";
 

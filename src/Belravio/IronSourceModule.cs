@@ -40,7 +40,7 @@ namespace Belravio
 			AppConfig.IronSourceAdUnitConfig autoLoadBannerUnitConfig = null;
 			AppConfig.IronSourceAdUnitConfig autoLoadInterstitialUnitConfig = null;
 			AppConfig.IronSourceAdUnitConfig autoLoadRewardVideoUnitConfig = null;
-			for(int i=0; i<AppConfig.Instance.IronSource.Current.AdUnitList.Length; i++)
+			for(int i=0; i<AppConfig.Instance.IronSource.Current.AdUnitList.Count; i++)
 			{
 				AppConfig.IronSourceAdUnitConfig adUnitConfig = AppConfig.Instance.IronSource.Current.AdUnitList[i];
 				// Enum.Parse throws if a configured Category string names no AdCategory member,

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Drives a launched game through the host's commands, inside a Fresh launch.
+/// </summary>
+static class Play
+{
+    public static readonly List<string> Errors = new List<string>();
+
+    public static string NewSaveDir()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>
+    /// Launches the game with its save folder, English, and a fixed random seed.
+    /// </summary>
+    public static void Start(string saveDir = null, string lang = "en_US.UTF-8")
+    {
+        Environment.SetEnvironmentVariable("SAVE_DIR", saveDir ?? NewSaveDir());
+        Environment.SetEnvironmentVariable("LANG", lang);
+        Application.logMessageReceived += (text, stack, type) =>
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+            {
+                Errors.Add(text);
+            }
+        };
+        UnityEngine.Random.InitState(7);
+        Program.Start();
+    }
+
+    public static string Do(params string[] commands)
+    {
+        StringWriter output = new StringWriter();
+        foreach (string command in commands)
+        {
+            Program.Execute(command, output);
+        }
+        return output.ToString();
+    }
+
+    public static string Show()
+    {
+        return Program.Show();
+    }
+
+    public static T Get<T>(string name)
+    {
+        GameObject go = Program.Find(name);
+        Assert.True(go != null, "nothing active is named " + name);
+        return go.GetComponent<T>();
+    }
+
+    public static string Text(string name)
+    {
+        return Get<UnityEngine.UI.Text>(name).text;
+    }
+
+    public static void NoErrors()
+    {
+        Assert.Empty(Errors);
+    }
+}
