@@ -266,6 +266,9 @@ public class GameController : MonoBehaviour
                 break;
             case GameState.GAME_OVER:
                 break;
+            case GameState.GAME_OVER_ACHIEVEMENTS:
+                fixedUpdateGameOverAchievements();
+                break;
         }
     }
 
@@ -329,22 +332,24 @@ public class GameController : MonoBehaviour
             // Play time is measured from taldaNorTime, which ResetGame sets at the start of each
             // run.
             GamePlayTime = Time.realtimeSinceStartup - taldaNorTime;
-            updateHighscore(maxFloor);
             preGameOverTimer = 0f;
 
-            // With no continue left, the run ends straight into a new game and the game over
-            // canvas is never shown.
+            // With no continue left, the game over canvas waits for the achievement check, and
+            // the review prompt may open before its countdown.
             if (!ContinueAvailable && !Constants.DEBUG_UNLIMITED_FREE_CONTINUES)
             {
                 waitingForAchievements = true;
                 UnlockManager.Instance.CheckAchievements(achievementsFinishedCallback);
-                InitGame();
+                gameOverCanvas.Init(maxFloor);
+                CurrentState = GameState.GAME_OVER_ACHIEVEMENTS;
             }
             else
             {
                 gameOverCanvas.Init(maxFloor);
                 CurrentState = GameState.GAME_OVER;                
             }
+            // Raised after Init, which compares the score with the stored highscore.
+            updateHighscore(maxFloor);
         }
     }
 

@@ -22,7 +22,7 @@ public class RemoteSettingsManager : MonoBehaviour
 
 	void Start()
 	{
-
+		RemoteSettings.Updated += RemoteSettingsUpdated;
 	}
 
 	/// <summary>

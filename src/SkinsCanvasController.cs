@@ -113,10 +113,11 @@ public class SkinsCanvasController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The restore button does nothing.
+	/// Asks the store to restore earlier purchases.
 	/// </summary>
 	void RestoreButtonClicked()
 	{
+		IAPManager.Instance.Restore ();
 	}
 
 	void BallTabButtonClicked()

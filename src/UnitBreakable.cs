@@ -23,9 +23,13 @@ public class UnitBreakable : UnitController, SpecialUnitInterface {
 	STATE currentState;
 
 	/// <summary>
-	/// Base-type breakables start breaking but invoke no callback.
+	/// Base-type breakables start breaking but invoke no callback. A broken unit is gone, so
+	/// rolling over its cell does not make it a wall again.
 	/// </summary>
 	override public void Collision(Action<CollisionType> callback){
+		if (currentState == STATE.INACTIVE) {
+			return;
+		}
 		currentState = STATE.BEING_DESTROYED;
 		if (collisionUnit == UnitType.RightWall) {
 			callback (CollisionType.RIGHT_WALL);

@@ -51,7 +51,7 @@ public class UnlockManager : MonoBehaviour
 		DateTime lastLoginDate = DateTime.FromBinary (gameData.LastLoginDateTime).Date;
 
 		// record previous day result (only if >0)
-		if (lastLoginDate.AddDays (1) > now && gameData.TodaysHighScore > 0) {
+		if (lastLoginDate.AddDays (1) <= now && gameData.TodaysHighScore > 0) {
 			AnalyticsManager.Instance.LogEvent (Instance.GetPlayDayAsString (), new AnalyticsParameter("action", "record_of_previousday"), new AnalyticsParameter("label", "null"), new AnalyticsParameter("value", gameData.TodaysHighScore));
 			gameData.TodaysHighScore = 0;
 		}

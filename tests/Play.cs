@@ -46,6 +46,31 @@ static class Play
         return output.ToString();
     }
 
+    /// <summary>
+    /// Runs frames until the condition holds, failing after the given seconds of play.
+    /// </summary>
+    public static void Until(Func<bool> condition, float seconds, string what)
+    {
+        for (int frame = 0; !condition(); frame++)
+        {
+            Assert.True(frame < seconds * 60, "not within " + seconds + " s: " + what);
+            EngineLoop.RunFrame();
+        }
+    }
+
+    /// <summary>
+    /// Taps until the score reaches the floor: a tap, then frames until the ball is back on a
+    /// floor.
+    /// </summary>
+    public static void ClimbTo(int floor)
+    {
+        for (int i = 0; int.Parse(Text("CurrentScoreText")) < floor; i++)
+        {
+            Assert.True(i < floor * 4, "could not climb to floor " + floor);
+            Do("tap", "frames 24");
+        }
+    }
+
     public static string Show()
     {
         return Program.Show();

@@ -46,6 +46,10 @@ namespace Belravio {
 		public void Purchase(IAPProduct product, Action<IAPProduct, IAPResult> callback = null) {
 			Module.Purchase(product, callback);
 		}
+
+		public void Restore(Action<bool> callback = null) {
+			Module.Restore(callback);
+		}
 		
 		public IAPMetadata GetMetadata(IAPProduct product) {
 			return Module.GetMetadata(product);

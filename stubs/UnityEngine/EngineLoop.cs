@@ -458,6 +458,7 @@ namespace UnityEngine
             phase("Update");
             runCoroutines(false);
             Animation.AdvanceAll(Time.deltaTime);
+            startPass();
             phase("LateUpdate");
             if (FrameCount == 1)
             {

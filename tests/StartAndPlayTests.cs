@@ -1,0 +1,155 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Jobs 1, 2, 3, 5 and 6: start, play, falls, pause and resume, restart and next level.
+/// </summary>
+public class StartAndPlayTests
+{
+    const string BreakableFloors =
+        "x,l:,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,:r\n" +
+        "x,l:,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,:r";
+
+    [Fact]
+    public void StartShowsTheTopMenuWithTheBestScore() => Fresh.Run(() =>
+    {
+        Play.Start();
+
+        string screen = Play.Show();
+        Assert.Contains("scene: GameScene", screen);
+        Assert.Contains("HighscoreText: 0", screen);
+        Assert.Contains("button ButtonSkins", screen);
+        Assert.Contains("button SettingsButton", screen);
+        Assert.DoesNotContain("PauseButton", screen);
+        Assert.True(GameController.Instance.TopScreenVisible());
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void TapsClimbTheTowerWhileFloorsComeAndGo() => Fresh.Run(() =>
+    {
+        Play.Start();
+        PlayerController ball = Play.Get<PlayerController>("Ball");
+        float x = ball.transform.position.x;
+        Play.Do("seconds 2");
+        Assert.NotEqual(x, ball.transform.position.x);
+        Assert.Equal("0", Play.Text("CurrentScoreText"));
+
+        Play.ClimbTo(45);
+
+        int score = int.Parse(Play.Text("CurrentScoreText"));
+        Assert.Contains("button PauseButton", Play.Show());
+        Assert.False(GameController.Instance.TopScreenVisible());
+        Assert.True(FloorManager.Instance.GetMinFloorNumber() > 0, "old floors are returned");
+        Assert.True(FloorManager.Instance.GetMaxFloorNumber() > score + 10, "new floors are appended");
+        Assert.Equal(GameController.GetTimeScale(score), Time.timeScale);
+        Assert.True(Time.timeScale > 1f);
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void AFallBelowFloorTwentyRestartsAtOnce() => Fresh.Run(() =>
+    {
+        Play.Start();
+        GameController.Instance.InitDebugGameWithLevel(BreakableFloors);
+
+        Play.Until(() => UnlockManager.Instance.gameData.GameOverBefore20Count == 1, 10, "an instant restart");
+        Play.Until(() => GameController.CurrentState == GameState.RUNNING, 5, "play again");
+        Assert.Equal(0, UnlockManager.Instance.gameData.PlayCount);
+        Assert.DoesNotContain("GameOverScore", Play.Show());
+        Assert.Equal("0", Play.Text("CurrentScoreText"));
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void AFallFromFloorTwentyShowsTheGameOverPanelUntilItsCountdownEnds() => Fresh.Run(() =>
+    {
+        Play.Start();
+        SROptions.Current.DebugStartingLevel = 20;
+        GameController.Instance.InitDebugGameWithLevel(BreakableFloors);
+
+        Play.Until(() => GameController.CurrentState == GameState.GAME_OVER, 10, "game over");
+        string panel = Play.Show();
+        Assert.Contains("GameOverScore: 20", panel);
+        Assert.Contains("GameOverBest: 20", panel);
+        Assert.Contains("TapToRestart: Tap to restart", panel);
+        Assert.Equal(1, UnlockManager.Instance.gameData.PlayCount);
+
+        Play.Do("seconds 4");
+        Assert.Contains("GameOverScore", Play.Show());
+        // The countdown's end restarts through an interstitial, since ads are on.
+        Play.Until(() => AndroidStandIns.IronSource.ShowingAd == "interstitial", 2, "the interstitial");
+        Play.Until(() => GameController.CurrentState == GameState.RUNNING, 5, "a new game");
+        Assert.DoesNotContain("GameOverScore", Play.Show());
+        Assert.True(GameController.Instance.TopScreenVisible());
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void ATapOnTheGameOverPanelRestarts() => Fresh.Run(() =>
+    {
+        Play.Start();
+        UnlockManager.Instance.RemoveAds();
+        SROptions.Current.DebugStartingLevel = 20;
+        GameController.Instance.InitDebugGameWithLevel(BreakableFloors);
+        Play.Until(() => GameController.CurrentState == GameState.GAME_OVER, 10, "game over");
+
+        Play.Do("tap");
+
+        Assert.Equal(GameState.RUNNING, GameController.CurrentState);
+        Assert.DoesNotContain("GameOverScore", Play.Show());
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void PauseAndResumeFromEveryWayIn() => Fresh.Run(() =>
+    {
+        Play.Start();
+        Play.Do("tap", "frames 30");
+        PlayerController ball = Play.Get<PlayerController>("Ball");
+
+        Play.Do("key P");
+        Assert.Equal(GameState.PAUSED, GameController.CurrentState);
+        Assert.Contains("PauseTitle: Pause", Play.Show());
+        Vector3 paused = ball.transform.position;
+        Play.Do("seconds 1");
+        Assert.Equal(paused, ball.transform.position);
+        Play.Do("click ResumeButton");
+        Assert.Equal(GameState.RUNNING, GameController.CurrentState);
+        Assert.DoesNotContain("PauseTitle", Play.Show());
+
+        Play.Do("click PauseButton");
+        Assert.Equal(GameState.PAUSED, GameController.CurrentState);
+        Play.Do("key P");
+        Assert.Equal(GameState.RUNNING, GameController.CurrentState);
+
+        Play.Do("key Escape");
+        Assert.Equal(GameState.PAUSED, GameController.CurrentState);
+        Play.Do("click ResumeButton");
+
+        Play.Do("background", "foreground");
+        Assert.Equal(GameState.PAUSED, GameController.CurrentState);
+        Assert.Contains("PauseTitle: Pause", Play.Show());
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void RestartAndNextLevelKeys() => Fresh.Run(() =>
+    {
+        Play.Start();
+        Play.ClimbTo(5);
+
+        Play.Do("key R");
+        Assert.Equal("0", Play.Text("CurrentScoreText"));
+        Assert.True(GameController.Instance.TopScreenVisible());
+        Assert.Equal(0, FloorManager.Instance.GetMinFloorNumber());
+
+        FloorController first = FloorManager.Instance.GetFloor(0);
+        Play.Do("key N");
+        Assert.NotSame(first, FloorManager.Instance.GetFloor(0));
+        Assert.Equal("0", Play.Text("CurrentScoreText"));
+        Assert.Equal(GameState.RUNNING, GameController.CurrentState);
+        Play.NoErrors();
+    });
+}
