@@ -164,9 +164,15 @@ public static class Program
         return string.Join(" ", all.Select(i => i.sprite.name + (i.color.a < 1f ? "(dim)" : string.Empty)));
     }
 
+    static bool inView(Camera camera, Vector3 position)
+    {
+        Vector3 point = camera.WorldToScreenPoint(position);
+        return point.x >= 0 && point.x <= Screen.width && point.y >= 0 && point.y <= Screen.height;
+    }
+
     /// <summary>
-    /// What the screen shows: the scene, the texts, the buttons, the ball and the camera, and
-    /// whatever the phone puts over the game.
+    /// What the screen shows: the scene, the texts, the buttons, the texts and effects of the
+    /// world in view, the ball and the camera, and whatever the phone puts over the game.
     /// </summary>
     public static string Show()
     {
@@ -205,14 +211,28 @@ public static class Program
                 }
             }
         }
+        Camera camera = Camera.main;
+        foreach (GameObject go in active.Where(o => camera != null && inView(camera, o.transform.position)))
+        {
+            TextMesh mesh = go.GetComponent<TextMesh>();
+            if (mesh != null && mesh.text.Length > 0)
+            {
+                text.AppendLine(go.name + ": " + mesh.text);
+            }
+            ParticleSystem effect = go.GetComponent<ParticleSystem>();
+            if (effect != null && effect.isPlaying)
+            {
+                text.AppendLine("effect " + path(go) + " playing");
+            }
+        }
         PlayerController ball = active.Select(o => o.GetComponent<PlayerController>()).FirstOrDefault(p => p != null);
         if (ball != null)
         {
             text.AppendLine("ball: " + ball.transform.position);
         }
-        if (Camera.main != null)
+        if (camera != null)
         {
-            text.AppendLine("camera: " + Camera.main.transform.position);
+            text.AppendLine("camera: " + camera.transform.position);
         }
         foreach (View view in UnityPlayer.currentActivity.ContentViews.Where(v => v.Visibility == View.VISIBLE))
         {
