@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,7 @@ using Xunit;
 static class Play
 {
     public static readonly List<string> Errors = new List<string>();
+    public static readonly List<string> Log = new List<string>();
 
     public static string NewSaveDir()
     {
@@ -27,6 +29,7 @@ static class Play
         Environment.SetEnvironmentVariable("LANG", lang);
         Application.logMessageReceived += (text, stack, type) =>
         {
+            Log.Add(text);
             if (type == LogType.Exception || type == LogType.Error)
             {
                 Errors.Add(text);
@@ -86,6 +89,16 @@ static class Play
     public static string Text(string name)
     {
         return Get<UnityEngine.UI.Text>(name).text;
+    }
+
+    /// <summary>
+    /// A fall from the starting floor: breakable walls on every floor of a tower numbered from
+    /// the given floor.
+    /// </summary>
+    public static void FallingTower(int firstFloor, int floors)
+    {
+        SROptions.Current.DebugStartingLevel = firstFloor;
+        GameController.Instance.InitDebugGameWithLevel(string.Join("\n", Enumerable.Repeat("x,l:,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,:r", floors)));
     }
 
     public static void NoErrors()
