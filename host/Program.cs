@@ -62,6 +62,18 @@ public static class Program
     /// </summary>
     public static bool Execute(string line, TextWriter output)
     {
+        string scene = EngineLoop.ActiveScene;
+        bool more = run(line, output);
+        if (more && EngineLoop.ActiveScene != scene)
+        {
+            // A loaded scene shows once its scripts have started, in its first frame.
+            EngineLoop.RunFrame();
+        }
+        return more;
+    }
+
+    static bool run(string line, TextWriter output)
+    {
         string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
         if (parts.Length == 0 || parts[0].StartsWith("#"))
         {
@@ -228,11 +240,11 @@ public static class Program
         PlayerController ball = active.Select(o => o.GetComponent<PlayerController>()).FirstOrDefault(p => p != null);
         if (ball != null)
         {
-            text.AppendLine("ball: " + ball.transform.position);
+            text.AppendLine("ball: " + (ball.BallSprite.sprite != null ? ball.BallSprite.sprite.name + " " : string.Empty) + ball.transform.position);
         }
         if (camera != null)
         {
-            text.AppendLine("camera: " + camera.transform.position);
+            text.AppendLine("camera: " + camera.transform.position + " background " + camera.backgroundColor);
         }
         foreach (View view in UnityPlayer.currentActivity.ContentViews.Where(v => v.Visibility == View.VISIBLE))
         {

@@ -106,13 +106,16 @@ public static class Scenes
 
     /// <summary>
     /// The unit, floor and marker templates that PoolManager and FloorController instantiate.
-    /// In the level editor the units also carry UnitPrefabController for clicks.
+    /// The unit templates are active objects tagged Unit out of view: the background skin's
+    /// colour is set on them at start and their copies take it. In the level editor the units
+    /// also carry UnitPrefabController for clicks.
     /// </summary>
     static PoolManager UnitPrefabs(bool editor)
     {
         System.Func<string, GameObject> unit = name =>
         {
-            GameObject go = Obj(name, null, false);
+            GameObject go = Obj(name);
+            go.transform.position = new Vector3(-10000f, -10000f, 0f);
             go.tag = "Unit";
             go.AddComponent<SpriteRenderer>();
             if (editor)

@@ -17,7 +17,7 @@ public class GameplayUnitTests
 
     static T unit<T>() where T : Component
     {
-        return GameObject.FindGameObjectsWithTag("Unit").Select(u => u.GetComponent<T>()).First(u => u != null);
+        return GameObject.FindGameObjectsWithTag("Unit").Where(u => u.transform.parent != null).Select(u => u.GetComponent<T>()).First(u => u != null);
     }
 
     [Fact]
