@@ -23,9 +23,17 @@ static class Play
     /// <summary>
     /// Launches the game with its save folder, English, and a fixed random seed.
     /// </summary>
-    public static void Start(string saveDir = null, string lang = "en_US.UTF-8")
+    public static void Start(string lang = "en_US.UTF-8")
     {
-        Environment.SetEnvironmentVariable("SAVE_DIR", saveDir ?? NewSaveDir());
+        Environment.SetEnvironmentVariable("SAVE_DIR", NewSaveDir());
+        Launch(lang);
+    }
+
+    /// <summary>
+    /// Launches with the save folder that SAVE_DIR names, as a second start of the app.
+    /// </summary>
+    public static void Launch(string lang = "en_US.UTF-8")
+    {
         Environment.SetEnvironmentVariable("LANG", lang);
         Application.logMessageReceived += (text, stack, type) =>
         {
