@@ -162,7 +162,7 @@ public static class Program
             name = name.Substring(0, hash);
         }
         List<GameObject> matches = EngineLoop.Objects
-            .Where(o => o.activeInHierarchy && (o.name == name || path(o).EndsWith("/" + name)))
+            .Where(o => o.activeInHierarchy && (o.name == name || path(o) == name || path(o).EndsWith("/" + name)))
             .ToList();
         return index >= 1 && index <= matches.Count ? matches[index - 1] : null;
     }

@@ -840,6 +840,7 @@ namespace UnityEngine
             if (held && !mouseHeld)
             {
                 mouseDown = true;
+                mouseUp = false;
             }
             if (!held && mouseHeld)
             {

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Jobs 17 and 18: the level editor and debug mode.
+/// </summary>
+public class EditorAndDebugTests
+{
+    [Fact]
+    public void TheEditorLoadsLevelsChangesUnitsCopiesTextAndPans() => Fresh.Run(() =>
+    {
+        Play.Start();
+        Play.Do("scene LevelEditorScene", "click LoadPremadeButton");
+        Assert.Contains("button premade_01", Play.Show());
+        Play.Do("click premade_02");
+        Assert.Equal(6, GameObject.FindGameObjectsWithTag("FloorPrefab").Length);
+
+        Play.Do("click FloorPrefab0/UnitBase#2");
+        Assert.Contains("button SelectRightWallButton [editor_wall_right]", Play.Show());
+        Play.Do("click SelectRightWallButton");
+        GameObject changed = Program.Find("FloorPrefab0/UnitRightWall");
+        Assert.Equal("editor_wall_right", changed.GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Contains(Play.Log, l => l.EndsWith("x,x,x,x,l,b,r,b,b,b,b,b,b,b,b,r\n"));
+
+        Play.Do("click LoadTextButton");
+        Play.Get<UnityEngine.UI.InputField>("LevelInputField").text = "x,l,b,b,r\nx,l,b,b,b,r";
+        Play.Do("click LoadButton", "click CopyButton");
+        Assert.Equal("x,l,b,b,r\nx,l,b,b,b,r\n", GUIUtility.systemCopyBuffer);
+
+        Transform camera = Camera.main.transform;
+        Input.SetMouse(true, new Vector3(500, 500));
+        Play.Do("frames 1");
+        Input.SetMouse(true, new Vector3(400, 300));
+        Play.Do("frames 1");
+        Input.SetMouse(false, new Vector3(400, 300));
+        Play.Do("frames 1");
+        Assert.Equal(new Vector3(640, 1160, -10), camera.position);
+        Play.Do("click ResetCameraButton");
+        Assert.Equal(new Vector3(540, 960, -10), camera.position);
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void TheEditorsLevelTextParsesBackIntoTheSameFloors() => Fresh.Run(() =>
+    {
+        Play.Start();
+        Play.Do("scene LevelEditorScene");
+        string level = "x,x,l,b,b,b,b,r\nl,b,b,b,b,b,b,r\nx,l,b,b,b,b,r";
+        LevelEditorController.Instance.LoadFromTextClicked(level);
+        Play.Do("click CopyButton");
+
+        Level original = LoadFloorsScript.ParseFloors(level);
+        Level copied = LoadFloorsScript.ParseFloors(GUIUtility.systemCopyBuffer);
+        Assert.Equal(original.AllFloors.Select(f => f.Units), copied.AllFloors.Select(f => f.Units));
+        Play.NoErrors();
+    });
+
+    [Fact]
+    public void DebugModeCyclesTheDebugLevelsAndRemembersTheNextOne()
+    {
+        Environment.SetEnvironmentVariable("SAVE_DIR", Play.NewSaveDir());
+        Fresh.Run(() =>
+        {
+            Play.Launch();
+            Play.Do("click DebugModeButton");
+            Assert.Equal("debug_01_powerup", Play.Text("DebugLevelText"));
+            Play.Do("click DebugPreviousButton");
+            Assert.Equal("debug_07_fall_from_20", Play.Text("DebugLevelText"));
+            Play.Do("click DebugNextButton", "click DebugNextButton");
+            Assert.Equal("debug_02_gondola", Play.Text("DebugLevelText"));
+            Assert.Contains("GondolaLeft", string.Join(",", GameObject.FindGameObjectsWithTag("Unit").Select(u => u.name)));
+        });
+        Fresh.Run(() =>
+        {
+            Play.Launch();
+            Play.Do("click DebugModeButton");
+            Assert.Equal("debug_02_gondola", Play.Text("DebugLevelText"));
+            Play.NoErrors();
+        });
+    }
+
+    [Fact]
+    public void ADebugStartingLevelNumbersTheFirstFloorFromThere() => Fresh.Run(() =>
+    {
+        Play.Start();
+        SROptions.Current.DebugStartingLevel = 40;
+        GameController.Instance.InitDebugGameWithLevel("x,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r\nx,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r");
+        Assert.Equal(40, FloorManager.Instance.GetMinFloorNumber());
+        Assert.Equal("40", Play.Text("CurrentScoreText"));
+        Play.NoErrors();
+    });
+}
