@@ -334,8 +334,8 @@ public class GameController : MonoBehaviour
             GamePlayTime = Time.realtimeSinceStartup - taldaNorTime;
             preGameOverTimer = 0f;
 
-            // With no continue left, the game over canvas waits for the achievement check, and
-            // the review prompt may open before its countdown.
+            // With no continue left, the game over canvas shows while GAME_OVER_ACHIEVEMENTS waits
+            // for the achievement check, which may then open the review prompt.
             if (!ContinueAvailable && !Constants.DEBUG_UNLIMITED_FREE_CONTINUES)
             {
                 waitingForAchievements = true;

@@ -32,7 +32,7 @@ namespace UnityEngine
 
     public delegate void AndroidJavaRunnable();
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
         internal readonly Type javaType;
         internal readonly object instance;
@@ -85,10 +85,6 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName)
         {
             return JavaClasses.Convert<T>(JavaClasses.GetField(javaType, null, fieldName));
-        }
-
-        public void Dispose()
-        {
         }
     }
 

@@ -13,14 +13,6 @@ namespace UnityEngine
     {
         internal static Object Instantiate(Object original)
         {
-            if (original is ScriptableObject asset)
-            {
-                ScriptableObject copy = ScriptableObject.CreateInstance(asset.GetType());
-                CopySerializedFields(asset, copy, new Dictionary<Object, Object>());
-                copy.name = asset.name + "(Clone)";
-                return copy;
-            }
-
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject clone = cloneTree(source, map);
