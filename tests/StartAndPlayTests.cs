@@ -152,4 +152,19 @@ public class StartAndPlayTests
         Assert.Equal(GameState.RUNNING, GameController.CurrentState);
         Play.NoErrors();
     });
+
+    [Fact]
+    public void TheShippedLevelsKeepTheTowerGoingPastFloorThreeHundred() => Fresh.Run(() =>
+    {
+        Play.Start();
+        FloorManager floors = FloorManager.Instance;
+        while (floors.GetMaxFloorNumber() < 330)
+        {
+            floors.AutoAppendFloors();
+        }
+        // Every size and its transition level were found on the way up.
+        Assert.Equal(320, floors.GetFloor(320).FloorNumber);
+        Assert.True(floors.GetFloor(320).GetUnitCount() < floors.GetFloor(floors.GetMinFloorNumber()).GetUnitCount());
+        Play.NoErrors();
+    });
 }
