@@ -185,11 +185,6 @@ public static class Scenes
         explosion.ParticleSystems = new[] { Particles("ConfettiLeft", explosionObject.transform), Particles("ConfettiRight", explosionObject.transform) };
 
         FloorController floor = Obj("FloorPrefab", null, false).AddComponent<FloorController>();
-        floor.WallPrefab = wall.gameObject;
-        floor.BreakablePrefab = breakable.gameObject;
-        floor.ComplexPrefab = complex.gameObject;
-        floor.GondolaLeftPrefab = gondola.gameObject;
-        floor.GondolaRightPrefab = gondola.gameObject;
         floor.PowerupJumpPrefab = powerupObject;
         floor.SafetyZoneMarker = safetyObject;
         floor.AverageScorePrefab = averageObject;
@@ -247,7 +242,6 @@ public static class Scenes
 
         PoolManager pool = UnitPrefabs(false);
         FloorManager floorManager = Obj("FloorManager").AddComponent<FloorManager>();
-        floorManager.FloorPrefab = pool.FloorControllerPrefab.gameObject;
 
         // The ball
         GameObject ballObject = Obj("Ball");
@@ -277,10 +271,8 @@ public static class Scenes
 
         GameObject controllerObject = Obj("GameController");
         LevelData levelData = controllerObject.AddComponent<LevelData>();
-        levelData.GameStartTextAsset = TextAssets("StartingLevels");
         levelData.LevelTextAssets = TextAssets("Levels");
         GameController game = controllerObject.AddComponent<GameController>();
-        game.FloorPrefab = floorManager.FloorPrefab;
         game.floorManager = floorManager;
         game.cameraController = cameraController;
         game.playerController = player;
@@ -300,7 +292,6 @@ public static class Scenes
 
         canvas.TopMenuObjects = Ui("TopMenu", gameCanvas.transform);
         Transform top = canvas.TopMenuObjects.transform;
-        Label("Title", top, "Tower Ball");
         Label("HighscoreLabel", top, "BEST");
         canvas.HighscoreText = Label("HighscoreText", top, "0");
         canvas.ButtonSkins = MakeButton("ButtonSkins", top, "skins");
@@ -364,7 +355,6 @@ public static class Scenes
         over.ContinueText = Label("ContinueText", over.ContinueButtonGroup.transform);
         over.CountdownImageBackground = Picture("CountdownBackground", over.ContinueButtonGroup.transform, null);
         over.CountdownImage = Picture("Countdown", over.ContinueButtonGroup.transform, "countdown_ring");
-        over.StartSprite = Art("countdown_start");
         over.BackgroundSprite = Art("countdown_background");
         game.gameOverCanvas = over;
 
@@ -403,7 +393,6 @@ public static class Scenes
         skins.MyScrollRect = scrollView.AddComponent<ScrollRect>();
         skins.BallScrollviewContent = (RectTransform)Ui("BallContent", scrollView.transform).transform;
         skins.BackgroundScrollviewContent = (RectTransform)Ui("BackgroundContent", scrollView.transform, false).transform;
-        skins.MyScrollRect.content = skins.BallScrollviewContent;
 
         Button ballTile = MakeButton("BallSkin", skins.BallScrollviewContent, "tile");
         ballTile.gameObject.SetActive(false);
@@ -453,7 +442,6 @@ public static class Scenes
 
         PoolManager pool = UnitPrefabs(true);
         FloorManager floorManager = Obj("FloorManager").AddComponent<FloorManager>();
-        floorManager.FloorPrefab = pool.FloorControllerPrefab.gameObject;
 
         LevelEditorController editor = editorObject.AddComponent<LevelEditorController>();
         LoadLevelController load = Obj("LoadLevelController").AddComponent<LoadLevelController>();

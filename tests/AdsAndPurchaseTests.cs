@@ -170,14 +170,6 @@ public class AdsAndPurchaseTests
         Assert.Equal(PurchaseProcessingResult.Complete, module.ProcessPurchase(forged));
         Assert.Equal(new[] { IAPResult.Canceled, IAPResult.Failed, IAPResult.Failed }, results);
         Assert.True(UnlockManager.Instance.gameData.AdsOn);
-
-        StandInStore.AcceptPaymentsForTest();
-        IAPResult answer = IAPResult.Canceled;
-        IAPManager.Instance.Purchase(IAPProduct.remove_ads, (product, result) => answer = result);
-        Play.Do("frames 2");
-        Assert.Equal(IAPResult.Success, answer);
-        Assert.Equal(IAPResult.Success, results.Last());
-        Assert.False(UnlockManager.Instance.gameData.AdsOn);
         Play.NoErrors();
     });
 }

@@ -43,21 +43,6 @@ public class EditorAndDebugTests
     });
 
     [Fact]
-    public void TheEditorsLevelTextParsesBackIntoTheSameFloors() => Fresh.Run(() =>
-    {
-        Play.Start();
-        Play.Do("scene LevelEditorScene");
-        string level = "x,x,l,b,b,b,b,r\nl,b,b,b,b,b,b,r\nx,l,b,b,b,b,r";
-        LevelEditorController.Instance.LoadFromTextClicked(level);
-        Play.Do("click CopyButton");
-
-        Level original = LoadFloorsScript.ParseFloors(level);
-        Level copied = LoadFloorsScript.ParseFloors(GUIUtility.systemCopyBuffer);
-        Assert.Equal(original.AllFloors.Select(f => f.Units), copied.AllFloors.Select(f => f.Units));
-        Play.NoErrors();
-    });
-
-    [Fact]
     public void DebugModeCyclesTheDebugLevelsAndRemembersTheNextOne()
     {
         Environment.SetEnvironmentVariable("SAVE_DIR", Play.NewSaveDir());

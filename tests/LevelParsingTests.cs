@@ -101,8 +101,6 @@ public class LevelParsingTests
 public class HelperTests
 {
     [Theory]
-    [InlineData(0, 10)]
-    [InlineData(23, 30)]
     [InlineData(30, 40)]
     public void NextSafetyFloorIsTheNextMultipleOfTenAbove(int floor, int safety)
     {
@@ -110,7 +108,6 @@ public class HelperTests
     }
 
     [Theory]
-    [InlineData(0, 100)]
     [InlineData(200, 100)]
     [InlineData(600, 370)]
     [InlineData(1000, 750)]

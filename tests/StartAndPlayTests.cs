@@ -158,13 +158,13 @@ public class StartAndPlayTests
     {
         Play.Start();
         FloorManager floors = FloorManager.Instance;
-        while (floors.GetMaxFloorNumber() < 330)
+        // The ball reaching each floor in turn: every size and its transition level are found.
+        for (int floor = 1; floor <= 320; floor++)
         {
-            floors.AutoAppendFloors();
+            GameController.Instance.SetFloor(floors.GetFloor(floor), 540f);
         }
-        // Every size and its transition level were found on the way up.
-        Assert.Equal(320, floors.GetFloor(320).FloorNumber);
-        Assert.True(floors.GetFloor(320).GetUnitCount() < floors.GetFloor(floors.GetMinFloorNumber()).GetUnitCount());
+        Assert.True(floors.GetMaxFloorNumber() > 330);
+        Assert.Equal(300, floors.GetMinFloorNumber());
         Play.NoErrors();
     });
 }

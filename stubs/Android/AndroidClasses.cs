@@ -25,7 +25,6 @@ namespace AndroidStandIns
 
         public int Visibility { get; private set; }
         public FrameLayoutParams LayoutParams { get; internal set; }
-        public int BackgroundColor { get; private set; }
 
         public void setVisibility(int visibility)
         {
@@ -39,7 +38,6 @@ namespace AndroidStandIns
 
         public void setBackgroundColor(int color)
         {
-            BackgroundColor = color;
         }
     }
 

@@ -57,27 +57,13 @@ namespace AndroidStandIns
 
     public class Placement
     {
-        readonly string name;
-
         public Placement(string name)
         {
-            this.name = name;
-        }
-
-        public string getPlacementName()
-        {
-            return name;
         }
     }
 
     public class IronSourceBannerLayout : FrameLayout
     {
-        public IronSourceBannerLayout(EBannerSize size)
-        {
-            Size = size;
-        }
-
-        public EBannerSize Size { get; private set; }
         public bool Loaded { get; internal set; }
         internal AndroidJavaProxy Listener { get; private set; }
 
@@ -138,7 +124,7 @@ namespace AndroidStandIns
 
         public static IronSourceBannerLayout createBanner(Activity activity, EBannerSize size)
         {
-            return new IronSourceBannerLayout(size);
+            return new IronSourceBannerLayout();
         }
 
         public static void loadBanner(IronSourceBannerLayout banner)

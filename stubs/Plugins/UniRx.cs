@@ -12,7 +12,7 @@ namespace UniRx
     /// <summary>
     /// Sends the current value to each new subscriber, then every change of value.
     /// </summary>
-    public class ReactiveProperty<T> : IObservable<T>, IDisposable
+    public class ReactiveProperty<T> : IObservable<T>
     {
         readonly BehaviorSubject<T> subject;
 
@@ -37,11 +37,6 @@ namespace UniRx
         {
             return subject.Subscribe(observer);
         }
-
-        public void Dispose()
-        {
-            subject.Dispose();
-        }
     }
 
     public static class Observable
@@ -52,7 +47,7 @@ namespace UniRx
         }
     }
 
-    public class CompositeDisposable : IDisposable
+    public class CompositeDisposable
     {
         readonly System.Reactive.Disposables.CompositeDisposable disposables = new System.Reactive.Disposables.CompositeDisposable();
 
@@ -64,11 +59,6 @@ namespace UniRx
         public void Clear()
         {
             disposables.Clear();
-        }
-
-        public void Dispose()
-        {
-            disposables.Dispose();
         }
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
         static readonly Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>();
         static readonly List<Scheduled> scheduled = new List<Scheduled>();
         static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
-        static int objectCounter;
         static int loadingScene;
         static string requestedScene;
         static float fixedAccumulator;
@@ -43,10 +42,9 @@ namespace UnityEngine
             get { return objects; }
         }
 
-        internal static int Register(GameObject go)
+        internal static void Register(GameObject go)
         {
             objects.Add(go);
-            return objectCounter++;
         }
 
         public static void RegisterScene(string name, Action builder)
@@ -444,7 +442,6 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 startPass();
                 phase("FixedUpdate");
             }
@@ -751,7 +748,6 @@ namespace UnityEngine
         public static float smoothDeltaTime { get; internal set; } = EngineLoop.FrameTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
-        public static float fixedTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
         public static float timeScale { get; set; } = 1f;
     }
@@ -767,7 +763,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -819,7 +814,7 @@ namespace UnityEngine
 
         internal static void Press(Vector3 position)
         {
-            touchList.Add(new Touch { fingerId = touchList.Count, position = position, phase = TouchPhase.Began });
+            touchList.Add(new Touch { position = position, phase = TouchPhase.Began });
             mousePosition = position;
             mouseDown = true;
             mouseHeld = true;

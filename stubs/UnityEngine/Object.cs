@@ -115,7 +115,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfFlag = true;
         internal bool keepOnLoad;
-        internal readonly int creationIndex;
         string tagName = "Untagged";
 
         public Transform transform { get; private set; }
@@ -148,7 +147,7 @@ namespace UnityEngine
             transform = rectTransform ? new RectTransform() : new Transform();
             transform.gameObject = this;
             components.Add(transform);
-            creationIndex = EngineLoop.Register(this);
+            EngineLoop.Register(this);
         }
 
         public string tag

@@ -98,7 +98,7 @@ namespace UnityEngine
 
         public static string identifier
         {
-            get { return "com.example.towerball"; }
+            get { return "com.example.game"; }
         }
 
         /// <summary>
