@@ -648,6 +648,7 @@ public class GameController : MonoBehaviour
         }
 
         powerupUnits.Clear();
+        ContinueAvailable = true;
 
         levelCounter++;
         // levelCounter wraps around after the last text level asset. Note that the level actually
@@ -835,7 +836,7 @@ public class GameController : MonoBehaviour
         GameObject[] floors = GameObject.FindGameObjectsWithTag("FloorPrefab");
         for (int i = 0; i < floors.Length; i++)
         {
-            Destroy(floors[i]);
+            floors[i].GetComponent<FloorController>().Remove();
         }
 
         // destroy safety zone markers
@@ -866,7 +867,7 @@ public class GameController : MonoBehaviour
         GameObject[] floors = GameObject.FindGameObjectsWithTag("FloorPrefab");
         for (int i = 0; i < floors.Length; i++)
         {
-            Destroy(floors[i]);
+            floors[i].GetComponent<FloorController>().Remove();
         }
 
         // destroy platform objects

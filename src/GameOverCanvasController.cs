@@ -96,9 +96,14 @@ public class GameOverCanvasController : MonoBehaviour
         HighscoreText.text = SettingsModel.Instance.HighScore.Value.ToString();
         CountdownImageBackground.sprite = BackgroundSprite;
         ContinueText.text = LocalizedText.SingletonTextSet.Instance.Text("continue_text");
-        // Kept last. If the panel was inactive, this runs OnEnable, which sets the state to
-        // COUNTING_DOWN and replaces the IDLE set above.
+        // Kept last. If the panel was inactive, this runs OnEnable, which starts the countdown.
+        // With no continue left the panel stays IDLE until GameController starts the countdown
+        // after the achievement check.
         gameObject.SetActive(true);
+        if (!GameController.Instance.ContinueAvailable && !Constants.DEBUG_UNLIMITED_FREE_CONTINUES)
+        {
+            currentState = STATE.IDLE;
+        }
     }
 
     public void StartCountingDown()

@@ -23,6 +23,8 @@ public class RemoteSettingsManager : MonoBehaviour
 	void Start()
 	{
 		RemoteSettings.Updated += RemoteSettingsUpdated;
+		// A manager made after the fetch (GameScene loaded again) reads the current values too.
+		RemoteSettingsUpdated();
 	}
 
 	/// <summary>

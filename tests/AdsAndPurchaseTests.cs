@@ -29,9 +29,20 @@ public class AdsAndPurchaseTests
         Assert.Equal(1, UnlockManager.Instance.gameData.ContinueCount);
         Assert.Contains(Play.Log, l => l.Contains("event day_000 / continue / null / 20"));
 
-        // The floor 30 walls break too: the second fall of the run offers no continue.
+        // The floor 30 walls break too: the second fall of the run offers no continue, and the
+        // panel waits for the unlocks it brings; then the game restarts once.
         Play.Until(() => GameController.CurrentState == GameState.GAME_OVER_ACHIEVEMENTS, 10, "the second game over");
         Assert.DoesNotContain("ContinueButton", Play.Show());
+        Play.Do("seconds 3");
+        Assert.Contains("UnlockTitle", Play.Show());
+        Assert.DoesNotContain(Play.Log, l => l.StartsWith("currentScore: "));
+        for (int i = 0; i < 20 && (Program.Find("OkButton") != null || GameController.CurrentState != GameState.RUNNING); i++)
+        {
+            Play.Do("click OkButton", "seconds 1");
+        }
+        Assert.Single(Play.Log, l => l.StartsWith("currentScore: "));
+        Assert.Single(Play.Log, l => l == "IronSource: showing interstitial");
+        Assert.Equal(UnlockManager.Instance.gameData.UnlockedIds.Distinct(), UnlockManager.Instance.gameData.UnlockedIds);
         Play.NoErrors();
     });
 

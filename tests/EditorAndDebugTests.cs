@@ -67,6 +67,23 @@ public class EditorAndDebugTests
     }
 
     [Fact]
+    public void ADebugLevelReturnsTheFloorsItReplacesSoNoPooledUnitDies() => Fresh.Run(() =>
+    {
+        Play.Start();
+        string plain = "x,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r";
+        Func<string, int, string> tower = (first, floors) => string.Join("\n", new[] { first }.Concat(Enumerable.Repeat(plain, floors - 1)));
+        // A wall and base piece returns its parts to the pools; the restart's level takes the
+        // pieces again, and a debug level then replaces those floors.
+        GameController.Instance.InitDebugGameWithLevel(tower("x,l_,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,_r", 60));
+        Play.Do("key R");
+        GameController.Instance.InitDebugGameWithLevel(tower(plain, 12));
+        Play.Do("frames 1");
+        GameController.Instance.InitDebugGameWithLevel(tower(plain, 90));
+        Assert.Equal(89, FloorManager.Instance.GetMaxFloorNumber());
+        Play.NoErrors();
+    });
+
+    [Fact]
     public void ADebugStartingLevelNumbersTheFirstFloorFromThere() => Fresh.Run(() =>
     {
         Play.Start();

@@ -145,15 +145,16 @@ public class SaveSettingsAndTextTests
         Play.Do("dialog cancel");
         Assert.Equal(0, UnlockManager.Instance.gameData.ReviewVersion);
         UnlockManager.Instance.gameData.ReviewDialogCounter = 19;
-        // The restart's interstitial restarts again when it closes.
         Play.Until(() => AndroidStandIns.IronSource.ShowingAd == null && GameController.CurrentState == GameState.RUNNING, 10, "a new game");
-        Play.Do("frames 2");
+
+        // GameScene loaded again after the skins screen keeps the schedule.
+        Play.Do("click ButtonSkins", "click BackButton");
         Play.FallingTower(20, 12);
         Play.Until(() => GameController.CurrentState == GameState.GAME_OVER, 10, "game over");
         Play.Do("click ContinueButton");
         Play.Until(() => NativeUtilsPlugin.OpenDialog != null, 20, "the review dialog");
         Play.Do("dialog ok");
-        Assert.Equal(remote.ReviewVersion, UnlockManager.Instance.gameData.ReviewVersion);
+        Assert.Equal(RemoteSettingsManager.Instance.ReviewVersion, UnlockManager.Instance.gameData.ReviewVersion);
         Play.NoErrors();
     });
 

@@ -92,6 +92,17 @@ public class SkinsAndUnlockTests
     }
 
     [Fact]
+    public void TheLoginBallUnlocksOnTheSecondDayInARow() => Fresh.Run(() =>
+    {
+        Play.Start();
+        Ball ball = UnlockManager.Instance.BallList.Balls.Single(b => b.Id == "ball_06");
+        Assert.Equal("Play again the next day", ball.GetUnlockText());
+        UnlockManager.Instance.gameData.ContinuousLoginCount = 1;
+        Assert.True(unlocks(ball));
+        Play.NoErrors();
+    });
+
+    [Fact]
     public void ABallUnlocksOnlyWhenAllFiveThresholdsAreMet() => Fresh.Run(() =>
     {
         Play.Start();

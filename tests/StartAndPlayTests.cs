@@ -150,6 +150,14 @@ public class StartAndPlayTests
         Assert.NotSame(first, FloorManager.Instance.GetFloor(0));
         Assert.Equal("0", Play.Text("CurrentScoreText"));
         Assert.Equal(GameState.RUNNING, GameController.CurrentState);
+
+        // After a continue, N starts a run that has its continue again.
+        Play.FallingTower(20, 12);
+        Play.Until(() => GameController.CurrentState == GameState.GAME_OVER, 10, "game over");
+        Play.Do("click ContinueButton");
+        Play.Until(() => GameController.CurrentState == GameState.RUNNING, 5, "the continue");
+        Play.Do("key N");
+        Assert.True(GameController.Instance.ContinueAvailable);
         Play.NoErrors();
     });
 
