@@ -16,7 +16,9 @@ using UnityEngine.UI;
 public static class Program
 {
     public const string Commands =
-        "tap | key NAME | click NAME[#N] | frames N | seconds S | background | foreground | dialog ok|cancel | scene NAME | show | quit";
+        "tap | key NAME | click NAME[#N] | type NAME TEXT | drag DX DY | frames N | seconds S | background | foreground | dialog ok|cancel | option NAME VALUE | scene NAME | show | quit";
+
+    const int DragSteps = 4;
 
     public static int Main(string[] args)
     {
@@ -80,6 +82,19 @@ public static class Program
             return true;
         }
         string argument = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        if (IronSource.ShowingAd != null && (parts[0] == "tap" || parts[0] == "key" || parts[0] == "click"))
+        {
+            // A full-screen ad is another activity over the game: the input goes to it.
+            output.WriteLine("the " + IronSource.ShowingAd + " takes it");
+            EngineLoop.RunFrame();
+            return true;
+        }
+        if ((parts[0] == "tap" || parts[0] == "click") && UnityPlayer.currentActivity.DispatchTouch())
+        {
+            output.WriteLine("a view over the game takes the touch");
+            EngineLoop.RunFrame();
+            return true;
+        }
         switch (parts[0])
         {
             case "tap":
@@ -106,6 +121,31 @@ public static class Program
                 EngineLoop.Click(target);
                 EngineLoop.RunFrame();
                 break;
+            case "type":
+                string[] field = argument.Split(new[] { ' ' }, 2);
+                GameObject fieldObject = Find(field[0]);
+                InputField input = fieldObject == null ? null : fieldObject.GetComponent<InputField>();
+                if (input == null)
+                {
+                    output.WriteLine("no active input field is named " + field[0]);
+                    break;
+                }
+                // "\n" in the typed line is a new line in the field.
+                input.text = field.Length > 1 ? field[1].Replace("\\n", "\n") : string.Empty;
+                EngineLoop.RunFrame();
+                break;
+            case "drag":
+                string[] delta = argument.Split(' ');
+                Vector3 start = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+                Vector3 move = new Vector3(float.Parse(delta[0], CultureInfo.InvariantCulture), float.Parse(delta[1], CultureInfo.InvariantCulture), 0);
+                for (int step = 0; step <= DragSteps; step++)
+                {
+                    Input.SetMouse(true, start + move * step / DragSteps);
+                    EngineLoop.RunFrame();
+                }
+                Input.SetMouse(false, start + move);
+                EngineLoop.RunFrame();
+                break;
             case "frames":
                 EngineLoop.RunFrames(int.Parse(argument, CultureInfo.InvariantCulture));
                 break;
@@ -125,6 +165,21 @@ public static class Program
                     break;
                 }
                 NativeUtilsPlugin.Answer(argument == "ok");
+                break;
+            case "option":
+                if (!SRDebug.IsInitialized)
+                {
+                    output.WriteLine("no debug panel: only a development build (DEVELOPMENT_BUILD=1) has one");
+                    break;
+                }
+                string[] option = argument.Split(' ');
+                PropertyInfo property = typeof(SROptions).GetProperty(option[0]);
+                if (property == null || option.Length < 2)
+                {
+                    output.WriteLine("no option named " + option[0]);
+                    break;
+                }
+                property.SetValue(SROptions.Current, Convert.ChangeType(option[1], property.PropertyType, CultureInfo.InvariantCulture));
                 break;
             case "scene":
                 UnityEngine.SceneManagement.SceneManager.LoadScene(argument);

@@ -77,9 +77,12 @@ public static class Scenes
         return button;
     }
 
-    static ParticleSystem Particles(string name, Transform parent, bool active = true)
+    static ParticleSystem Particles(string name, Transform parent, bool active = true, bool playOnAwake = true)
     {
-        return Obj(name, parent, active).AddComponent<ParticleSystem>();
+        ParticleSystem particles = Obj(name, parent, active).AddComponent<ParticleSystem>();
+        ParticleSystem.MainModule main = particles.main;
+        main.playOnAwake = playOnAwake;
+        return particles;
     }
 
     static TextAsset[] TextAssets(string folder)
@@ -182,7 +185,7 @@ public static class Scenes
         GameObject explosionObject = Obj("HighscoreConfettiExplosion", null, false);
         explosionObject.tag = "HighscoreExplosion";
         HighscoreConfettiExplosionController explosion = explosionObject.AddComponent<HighscoreConfettiExplosionController>();
-        explosion.ParticleSystems = new[] { Particles("ConfettiLeft", explosionObject.transform), Particles("ConfettiRight", explosionObject.transform) };
+        explosion.ParticleSystems = new[] { Particles("ConfettiLeft", explosionObject.transform, true, false), Particles("ConfettiRight", explosionObject.transform, true, false) };
 
         FloorController floor = Obj("FloorPrefab", null, false).AddComponent<FloorController>();
         floor.PowerupJumpPrefab = powerupObject;
@@ -210,7 +213,7 @@ public static class Scenes
         FullScreen(Ui("UnlockBlocker", canvas.transform)).AddComponent<Image>();
         UnlockCanvasController unlock = canvas.AddComponent<UnlockCanvasController>();
         UnlockCanvasConfettiController confetti = canvas.AddComponent<UnlockCanvasConfettiController>();
-        confetti.ParticleSystems = new[] { Particles("UnlockConfettiLeft", canvas.transform), Particles("UnlockConfettiRight", canvas.transform) };
+        confetti.ParticleSystems = new[] { Particles("UnlockConfettiLeft", canvas.transform, true, false), Particles("UnlockConfettiRight", canvas.transform, true, false) };
         unlock.Contents = Ui("Contents", canvas.transform);
         unlock.BackgroundImage = Picture("UnlockBackground", unlock.Contents.transform, "panel");
         unlock.BallImage = Picture("UnlockImage", unlock.Contents.transform, null);
@@ -233,6 +236,10 @@ public static class Scenes
 
         GameObject collisionObject = Obj("CollisionParticles", null, false);
         ParticleSystem collisionParticles = collisionObject.AddComponent<ParticleSystem>();
+        // A short burst: the object removes itself once it ends.
+        ParticleSystem.MainModule burst = collisionParticles.main;
+        burst.loop = false;
+        burst.duration = 0.5f;
         collisionObject.AddComponent<ParticleSystemAutoDestroy>();
         Obj("ParticleSystemManager").AddComponent<ParticleSystemManager>().ParticleSystemCollision = collisionObject;
 

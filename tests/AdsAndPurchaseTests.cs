@@ -105,11 +105,14 @@ public class AdsAndPurchaseTests
         System.Threading.Thread.Sleep(20);
         Play.Do("foreground", "frames 2");
         Assert.Contains("overlay: Loading ..", Play.Show());
+        Assert.Contains("a view over the game takes the touch", Play.Do("tap"));
+        Assert.True(GameController.Instance.TopScreenVisible());
         Play.Do("seconds 1");
         Assert.Contains("ad: interstitial playing", Play.Show());
         Play.Do("seconds 3");
         Assert.DoesNotContain("overlay", Play.Show());
         Assert.DoesNotContain("ad: interstitial", Play.Show());
+        Assert.Single(Play.Log, l => l == "IronSource: showing interstitial");
         Play.NoErrors();
     });
 

@@ -24,18 +24,17 @@ public class EditorAndDebugTests
         Assert.Equal("editor_wall_right", changed.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Contains(Play.Log, l => l.EndsWith("x,x,x,x,l,b,r,b,b,b,b,b,b,b,b,r\n"));
 
-        Play.Do("click LoadTextButton");
-        Play.Get<UnityEngine.UI.InputField>("LevelInputField").text = "x,l,b,b,r\nx,l,b,b,b,r";
-        Play.Do("click LoadButton", "click CopyButton");
+        // An empty level is an error in the script: it is logged, nothing loads and play goes on.
+        Play.Do("click LoadTextButton", "click LoadButton");
+        Assert.Contains("ArgumentOutOfRange", Assert.Single(Play.Errors));
+        Play.Errors.Clear();
+        Assert.Empty(GameObject.FindGameObjectsWithTag("FloorPrefab"));
+
+        Play.Do("click LoadTextButton", "type LevelInputField x,l,b,b,r\\nx,l,b,b,b,r", "click LoadButton", "click CopyButton");
         Assert.Equal("x,l,b,b,r\nx,l,b,b,b,r\n", GUIUtility.systemCopyBuffer);
 
         Transform camera = Camera.main.transform;
-        Input.SetMouse(true, new Vector3(500, 500));
-        Play.Do("frames 1");
-        Input.SetMouse(true, new Vector3(400, 300));
-        Play.Do("frames 1");
-        Input.SetMouse(false, new Vector3(400, 300));
-        Play.Do("frames 1");
+        Play.Do("drag -100 -200");
         Assert.Equal(new Vector3(640, 1160, -10), camera.position);
         Play.Do("click ResetCameraButton");
         Assert.Equal(new Vector3(540, 960, -10), camera.position);
@@ -84,13 +83,28 @@ public class EditorAndDebugTests
     });
 
     [Fact]
-    public void ADebugStartingLevelNumbersTheFirstFloorFromThere() => Fresh.Run(() =>
+    public void TheDebugPanelsStartingLevelNumbersTheFirstFloorFromThere()
     {
-        Play.Start();
-        SROptions.Current.DebugStartingLevel = 40;
-        GameController.Instance.InitDebugGameWithLevel("x,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r\nx,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r");
-        Assert.Equal(40, FloorManager.Instance.GetMinFloorNumber());
-        Assert.Equal("40", Play.Text("CurrentScoreText"));
-        Play.NoErrors();
-    });
+        Fresh.Run(() =>
+        {
+            Play.Start();
+            Assert.Contains("no debug panel", Play.Do("option DebugStartingLevel 40"));
+        });
+        Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", "1");
+        try
+        {
+            Fresh.Run(() =>
+            {
+                Play.Start();
+                Play.Do("option DebugStartingLevel 40", "key R");
+                Assert.Equal(40, FloorManager.Instance.GetMinFloorNumber());
+                Assert.Equal("40", Play.Text("CurrentScoreText"));
+                Play.NoErrors();
+            });
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("DEVELOPMENT_BUILD", null);
+        }
+    }
 }

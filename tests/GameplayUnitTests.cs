@@ -30,6 +30,7 @@ public class GameplayUnitTests
 
         Play.Until(() => Play.Get<PlayerController>("Ball").PowerupJumpingSideways(), 3, "the pickup");
         Assert.Null(pickup.GetComponent<SpriteRenderer>().sprite);
+        Assert.Contains("effect Ball/PowerupParticles playing", Play.Show());
         Play.Until(() => !Play.Get<PlayerController>("Ball").PowerupJumpingSideways(), 10, "the landing");
         Play.Do("seconds 1");
 
@@ -37,6 +38,12 @@ public class GameplayUnitTests
         Assert.Contains(score, new[] { 50, 60 });
         Assert.Equal(score, FloorManager.Instance.GetFloorNumberByPosition(Play.Get<PlayerController>("Ball").transform.position.y));
         Assert.Equal(1, UnlockManager.Instance.gameData.PowerupJumpCount);
+
+        // A wall hit gives a short burst that removes itself when it ends.
+        Play.Until(() => Play.Show().Contains("effect CollisionParticles(Clone) playing"), 5, "a wall's collision burst");
+        GameObject burst = Program.Find("CollisionParticles(Clone)");
+        Play.Do("seconds 0.5");
+        Assert.DoesNotContain(burst, EngineLoop.Objects);
         Play.NoErrors();
     });
 

@@ -87,17 +87,24 @@ public class StartAndPlayTests
     });
 
     [Fact]
-    public void ATapOnTheGameOverPanelRestarts() => Fresh.Run(() =>
+    public void ATapOnTheGameOverPanelRestartsOnceAfterTheInterstitialThatPausesTheGame() => Fresh.Run(() =>
     {
         Play.Start();
-        UnlockManager.Instance.RemoveAds();
         SROptions.Current.DebugStartingLevel = 20;
         GameController.Instance.InitDebugGameWithLevel(BreakableFloors);
         Play.Until(() => GameController.CurrentState == GameState.GAME_OVER, 10, "game over");
 
-        Play.Do("tap");
+        Play.Do("seconds 1", "tap", "frames 2");
+        // The ad is an activity over the game: the app pauses, game time stands, input goes to it.
+        Assert.True(EngineLoop.Paused);
+        float time = Time.time;
+        Assert.Contains("the interstitial takes it", Play.Do("click RaycastBlocker", "seconds 1"));
+        Assert.Equal(time, Time.time);
 
-        Assert.Equal(GameState.RUNNING, GameController.CurrentState);
+        Play.Until(() => GameController.CurrentState == GameState.RUNNING, 3, "a new game");
+        Assert.False(EngineLoop.Paused);
+        Play.Do("seconds 5");
+        Assert.Single(Play.Log, l => l.StartsWith("currentScore: "));
         Assert.DoesNotContain("GameOverScore", Play.Show());
         Play.NoErrors();
     });

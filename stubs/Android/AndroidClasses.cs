@@ -1,8 +1,9 @@
 // Stand-ins for the Java classes of the phone that the game reaches through the bridge: Android
 // views and layout constants that keep their state, the Unity player activity (runOnUiThread runs
-// the runnable on the next frame), and the gzip plugin class com.tkyaji.gziputil.GZipUtil, which
-// does real gzip through System.IO.Compression.
+// the runnable on the next frame; a touch reaches the views over the game first), and the gzip
+// plugin class com.tkyaji.gziputil.GZipUtil, which does real gzip through System.IO.Compression.
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.IO.Compression;
 using UnityEngine;
@@ -80,6 +81,7 @@ namespace AndroidStandIns
         }
 
         public List<View> Children { get; } = new List<View>();
+        internal AndroidJavaProxy TouchListener { get; private set; }
 
         public void addView(View child)
         {
@@ -88,6 +90,7 @@ namespace AndroidStandIns
 
         public void setOnTouchListener(AndroidJavaProxy listener)
         {
+            TouchListener = listener;
         }
     }
 
@@ -166,6 +169,26 @@ namespace AndroidStandIns
         public Resources getResources()
         {
             return new Resources();
+        }
+
+        /// <summary>
+        /// A finger on the screen: true when the touch listener of a visible view over the game
+        /// takes it, so the game beneath does not get it.
+        /// </summary>
+        public bool DispatchTouch()
+        {
+            foreach (FrameLayout view in Enumerable.Reverse(ContentViews).OfType<FrameLayout>())
+            {
+                if (view.Visibility == View.VISIBLE && view.TouchListener != null)
+                {
+                    AndroidJavaObject taken = view.TouchListener.Invoke("onTouch", new object[] { view, null });
+                    if (taken != null && (bool)taken.instance)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
     }
 

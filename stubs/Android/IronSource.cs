@@ -2,7 +2,9 @@
 // Java bridge. No ad network is contacted. init records the ad units; a banner loads on the next
 // frame and shows or hides with its visibility; an interstitial is ready a frame after it is asked
 // for, and a rewarded video a frame after init or after the last one closed (the SDK fetches those
-// by itself). A shown ad plays for 3 s, calling the game's listener as it opens and closes.
+// by itself). A shown ad is an activity over the game: from the next frame the app is paused while
+// the ad plays for 3 s, calling the game's listener as it opens and closes; it resumes after the
+// closing calls.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -202,6 +204,7 @@ namespace AndroidStandIns
             {
                 ShowingAd = null;
                 call(interstitialListener, "onInterstitialAdClosed");
+                EngineLoop.Cover(false);
             }, PlayTime);
         }
 
@@ -255,6 +258,7 @@ namespace AndroidStandIns
                 call(rewardedVideoListener, "onRewardedVideoAdRewarded", new Placement(placement ?? "DefaultRewardedVideo"));
                 call(rewardedVideoListener, "onRewardedVideoAdClosed");
                 fetchRewardedVideo();
+                EngineLoop.Cover(false);
             }, PlayTime);
         }
 
@@ -263,6 +267,7 @@ namespace AndroidStandIns
             ShowingAd = ad;
             ShowingUntil = Time.realtimeSinceStartup + PlayTime;
             Debug.Log("IronSource: showing " + ad);
+            EngineLoop.Schedule(() => EngineLoop.Cover(true));
         }
     }
 }

@@ -1,10 +1,14 @@
-// Stand-in for the SRDebugger in-game debug panel: there is no panel here. It is off by default.
+// Stand-in for the SRDebugger in-game debug panel: Init makes the panel, through which the host's
+// option command sets SROptions. It is off by default.
 using UnityEngine;
 
 public static class SRDebug
 {
+    public static bool IsInitialized { get; private set; }
+
     public static void Init()
     {
+        IsInitialized = true;
         Debug.Log("SRDebugger: initialised");
     }
 }

@@ -122,12 +122,20 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Plays when its object becomes active, if it plays on awake (Unity's default), and stops when
+    /// the game stops it, its object turns off or, unless it loops, its duration ends.
+    /// </summary>
     public class ParticleSystem : Component
     {
         [SerializeField] Color startColor = Color.white;
         [SerializeField] float radius = 1f;
         [SerializeField] float rateOverDistance;
+        [SerializeField] bool playOnAwake = true;
+        [SerializeField] bool loop = true;
+        [SerializeField] float duration = 5f;
         bool playing;
+        float playStart;
 
         public MainModule main
         {
@@ -146,12 +154,21 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { return playing; }
+            get { return playing && gameObject.activeInHierarchy && (loop || Time.time - playStart < duration); }
         }
 
         public void Play()
         {
             playing = true;
+            playStart = Time.time;
+        }
+
+        internal void Awaken()
+        {
+            if (playOnAwake)
+            {
+                Play();
+            }
         }
 
         public void Stop()
@@ -168,7 +185,7 @@ namespace UnityEngine
         /// </summary>
         public bool IsAlive()
         {
-            return playing;
+            return isPlaying;
         }
 
         public struct MainModule
@@ -184,6 +201,21 @@ namespace UnityEngine
             {
                 get { return system.startColor; }
                 set { system.startColor = value; }
+            }
+
+            public bool playOnAwake
+            {
+                set { system.playOnAwake = value; }
+            }
+
+            public bool loop
+            {
+                set { system.loop = value; }
+            }
+
+            public float duration
+            {
+                set { system.duration = value; }
             }
         }
 

@@ -35,6 +35,11 @@ namespace UnityEngine
 
         public static bool Paused { get; private set; }
 
+        /// <summary>
+        /// True while another activity (a full-screen ad) covers the game.
+        /// </summary>
+        public static bool Covered { get; private set; }
+
         public static int FrameCount { get; private set; }
 
         public static IEnumerable<GameObject> Objects
@@ -168,6 +173,10 @@ namespace UnityEngine
                 if (c is Behaviour b && go.activeInHierarchy)
                 {
                     wakeBehaviour(b);
+                }
+                else if (c is ParticleSystem particles && go.activeInHierarchy)
+                {
+                    particles.Awaken();
                 }
             }
         }
@@ -424,11 +433,12 @@ namespace UnityEngine
         // ---- frames ----
 
         /// <summary>
-        /// One frame of 1/60 s of unscaled time. The app in background runs no frames.
+        /// One frame of 1/60 s of unscaled time. The app in background runs no frames; while
+        /// another activity covers it, only that activity's clock (the scheduled actions) runs.
         /// </summary>
         public static void RunFrame()
         {
-            if (Paused)
+            if (Paused && !Covered)
             {
                 return;
             }
@@ -436,6 +446,10 @@ namespace UnityEngine
             Time.unscaledDeltaTime = FrameTime;
             Time.realtimeSinceStartup += FrameTime;
             runScheduled();
+            if (Covered)
+            {
+                return;
+            }
 
             fixedAccumulator += FrameTime * Time.timeScale;
             while (fixedAccumulator >= Time.fixedDeltaTime - 1e-6f)
@@ -559,7 +573,15 @@ namespace UnityEngine
                 UI.Button button = target.GetComponent<UI.Button>();
                 if (button != null && button.isActiveAndEnabled && button.interactable)
                 {
-                    button.onClick.Invoke();
+                    try
+                    {
+                        button.onClick.Invoke();
+                    }
+                    catch (Exception e)
+                    {
+                        // As Unity's event system does, the error is logged and the frame goes on.
+                        Debug.LogException(e);
+                    }
                 }
             }
             else
@@ -579,6 +601,16 @@ namespace UnityEngine
                 send(b, "OnApplicationPause", paused);
             }
             processDestroys();
+        }
+
+        /// <summary>
+        /// Another activity opens over the game (true) or closes (false): the app pauses and
+        /// resumes as it does for the background.
+        /// </summary>
+        public static void Cover(bool covered)
+        {
+            Covered = covered;
+            ApplicationPause(covered);
         }
 
         public static void ApplicationQuit()

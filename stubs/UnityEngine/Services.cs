@@ -1,7 +1,7 @@
-// Stand-in for Unity's engine services: Debug (to stderr), Application, Screen, PlayerPrefs (a file
-// under SAVE_DIR), Resources (the copied src/Resources folder), JsonUtility, RemoteSettings (Unity's
-// remote config server, which holds no values here), GUIUtility's clipboard, SystemInfo, the
-// scripting attributes, and SceneManager.
+// Stand-in for Unity's engine services: Debug (to stderr; a development build when DEVELOPMENT_BUILD
+// is 1), Application, Screen, PlayerPrefs (a file under SAVE_DIR), Resources (the copied
+// src/Resources folder), JsonUtility, RemoteSettings (Unity's remote config server, which holds no
+// values here), GUIUtility's clipboard, SystemInfo, the scripting attributes, and SceneManager.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +25,7 @@ namespace UnityEngine
     {
         public static bool isDebugBuild
         {
-            get { return false; }
+            get { return Environment.GetEnvironmentVariable("DEVELOPMENT_BUILD") == "1"; }
         }
 
         public static void Log(object message)
