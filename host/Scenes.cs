@@ -185,7 +185,7 @@ public static class Scenes
         GameObject explosionObject = Obj("HighscoreConfettiExplosion", null, false);
         explosionObject.tag = "HighscoreExplosion";
         HighscoreConfettiExplosionController explosion = explosionObject.AddComponent<HighscoreConfettiExplosionController>();
-        explosion.ParticleSystems = new[] { Particles("ConfettiLeft", explosionObject.transform, true, false), Particles("ConfettiRight", explosionObject.transform, true, false) };
+        explosion.ParticleSystems = new[] { Particles("ConfettiLeft", explosionObject.transform, playOnAwake: false), Particles("ConfettiRight", explosionObject.transform, playOnAwake: false) };
 
         FloorController floor = Obj("FloorPrefab", null, false).AddComponent<FloorController>();
         floor.PowerupJumpPrefab = powerupObject;
@@ -213,7 +213,7 @@ public static class Scenes
         FullScreen(Ui("UnlockBlocker", canvas.transform)).AddComponent<Image>();
         UnlockCanvasController unlock = canvas.AddComponent<UnlockCanvasController>();
         UnlockCanvasConfettiController confetti = canvas.AddComponent<UnlockCanvasConfettiController>();
-        confetti.ParticleSystems = new[] { Particles("UnlockConfettiLeft", canvas.transform, true, false), Particles("UnlockConfettiRight", canvas.transform, true, false) };
+        confetti.ParticleSystems = new[] { Particles("UnlockConfettiLeft", canvas.transform, playOnAwake: false), Particles("UnlockConfettiRight", canvas.transform, playOnAwake: false) };
         unlock.Contents = Ui("Contents", canvas.transform);
         unlock.BackgroundImage = Picture("UnlockBackground", unlock.Contents.transform, "panel");
         unlock.BallImage = Picture("UnlockImage", unlock.Contents.transform, null);
