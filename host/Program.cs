@@ -65,7 +65,17 @@ public static class Program
     public static bool Execute(string line, TextWriter output)
     {
         string scene = EngineLoop.ActiveScene;
-        bool more = run(line, output);
+        bool more;
+        try
+        {
+            more = run(line, output);
+        }
+        catch (Exception e) when (e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
+        {
+            // A number that is missing or cannot be read: as with an unknown command.
+            output.WriteLine("commands: " + Commands);
+            return true;
+        }
         if (more && EngineLoop.ActiveScene != scene)
         {
             // A loaded scene shows once its scripts have started, in its first frame.

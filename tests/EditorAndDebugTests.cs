@@ -36,6 +36,8 @@ public class EditorAndDebugTests
         Transform camera = Camera.main.transform;
         Play.Do("drag -100 -200");
         Assert.Equal(new Vector3(640, 1160, -10), camera.position);
+        // A command whose numbers cannot be read is answered like an unknown one.
+        Assert.Equal("commands: " + Program.Commands + Environment.NewLine, Play.Do("drag 100"));
         Play.Do("click ResetCameraButton");
         Assert.Equal(new Vector3(540, 960, -10), camera.position);
         Play.NoErrors();
