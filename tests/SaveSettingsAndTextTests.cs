@@ -107,6 +107,12 @@ public class SaveSettingsAndTextTests
         Assert.Contains("animation SettingsSubMenu: settingsSubMenuAnim backward", Play.Show());
         Play.Do("click ButtonSE");
         Assert.Equal(0.7f, audio.GetVolume(AudioManager.Type.SE));
+
+        // The track asked for while it fades out plays on.
+        audio.StopBGMWithFade();
+        audio.PlayBGM(Belravio.Audio.BGM.bgm_1);
+        Play.Do("seconds 2");
+        Assert.True(Program.Find("~AudioManager").GetComponent<AudioSource>().isPlaying);
         Play.NoErrors();
     });
 

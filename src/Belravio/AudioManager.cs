@@ -79,8 +79,8 @@ namespace Belravio {
 		
 		// BGM audio setting
 		public void PlayBGM(Audio.BGM bgm) {
-			// Asking for the track already playing is ignored and does not restart it. StopBGM
-			// resets the index to -1 so the next play always starts.
+			// Asking for the track already playing is ignored and does not restart it. StopBGM, and
+			// StopBGMWithFade as its fade starts, reset the index to -1 so the next play always starts.
 			if (currentBGMIndex == (int)bgm) {
 				return;
 			}
@@ -134,6 +134,7 @@ namespace Belravio {
 		}
 		
 		public void StopBGMWithFade(float fadeTime = DefaultFadeTime, Action onCompleted = null) {
+			currentBGMIndex = -1;
 			cancelCoroutine();
 			executeingCoroutine = behaviour.StartCoroutine(
 				fadeOutBGM(fadeTime, onCompleted)

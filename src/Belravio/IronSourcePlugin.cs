@@ -100,9 +100,10 @@ namespace Belravio
                     action();
                     return;
                 }
-                // The list is not locked, so an Add from a callback thread can race with the
-                // ForEach and Clear in Update.
-                actionList.Add(action);
+                lock (actionList)
+                {
+                    actionList.Add(action);
+                }
             }
 
             public void StartCoroutineOnUnityThread(IEnumerator coroutine)
@@ -125,13 +126,18 @@ namespace Belravio
                     return;
                 }
 
-                // Actions queued while the list is being drained are wiped by the Clear that
-                // follows, unless they ran in this same pass.
-                actionList.ForEach(a =>
+                // The queued actions are taken out under the lock, so an action queued while they
+                // run waits for the next frame.
+                List<Action> actions;
+                lock (actionList)
+                {
+                    actions = new List<Action>(actionList);
+                    actionList.Clear();
+                }
+                actions.ForEach(a =>
                 {
                     a();
                 });
-                actionList.Clear();
             }
 
             /// <summary>
@@ -670,7 +676,7 @@ namespace Belravio
 			private string placement;
 			private VideoAdListener parentListener;
 			private bool autoLoad;
-			private bool rewarded;
+			private volatile bool rewarded;
 
 			public RewardedVideo(bool autoLoad) {
 				this.autoLoad = autoLoad;
@@ -755,6 +761,19 @@ namespace Belravio
 				}));
 			}
 
+			/// <summary>
+			/// The SDK may send the reward after the close, so the close waits up to a second of
+			/// real time for it before it reports.
+			/// </summary>
+			private IEnumerator waitForReward(Action closed)
+			{
+				for (int i = 0; i < 10 && !rewarded; ++i)
+				{
+					yield return new WaitForSecondsRealtime(0.1f);
+				}
+				closed();
+			}
+
 			private VideoAdListener createAdListener ()
 			{
 				VideoAdListener listener = new VideoAdListener();
@@ -799,7 +818,7 @@ namespace Belravio
 				};
 				listener.OnAdClosed += (AdCategory c) =>
 				{
-					behaviour.RunOnUnityThread(() =>
+					behaviour.StartCoroutineOnUnityThread(waitForReward(() =>
 					{					
 						if (Listener != null)
 						{
@@ -807,8 +826,7 @@ namespace Belravio
 						}
 						if (ShowListener != null)
 						{
-							// The reward callback can arrive after the close, so rewarded may
-							// still be false at this point.
+							// rewarded is still false only when no reward came within the wait.
 							ShowListener(c, true, rewarded);
 							ShowListener = null;
 						}
@@ -816,7 +834,7 @@ namespace Belravio
 						{
 							LoadAd(adCategory, placement);
 						}
-					});
+					}));
 				};
 				listener.OnAdLeavingApplication += (AdCategory c) =>
 				{
