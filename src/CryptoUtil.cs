@@ -9,10 +9,11 @@ public class CryptoUtil
     /// </summary>
     public static byte[] Encrypt(byte[] data, string key, string iv = null)
     {
-        RijndaelManaged aes = createAES(key, iv);
-
-        ICryptoTransform encryptor = aes.CreateEncryptor();
-        return encryptor.TransformFinalBlock(data, 0, data.Length);
+        using (RijndaelManaged aes = createAES(key, iv))
+        using (ICryptoTransform encryptor = aes.CreateEncryptor())
+        {
+            return encryptor.TransformFinalBlock(data, 0, data.Length);
+        }
     }
 
     /// <summary>
@@ -20,10 +21,11 @@ public class CryptoUtil
     /// </summary>
     public static byte[] Decrypt(byte[] data, string key, string iv = null)
     {
-        RijndaelManaged aes = createAES(key, iv);
-
-        ICryptoTransform decryptor = aes.CreateDecryptor();
-        return decryptor.TransformFinalBlock(data, 0, data.Length);
+        using (RijndaelManaged aes = createAES(key, iv))
+        using (ICryptoTransform decryptor = aes.CreateDecryptor())
+        {
+            return decryptor.TransformFinalBlock(data, 0, data.Length);
+        }
     }
 
     /// <summary>
@@ -82,6 +84,7 @@ public class CryptoUtil
 
         byte[] srcData = Encoding.UTF8.GetBytes(srcStr);
         byte[] hashData = hashAlgorithm.ComputeHash(srcData);
+        hashAlgorithm.Dispose();
         System.Text.StringBuilder result = new System.Text.StringBuilder();
         foreach (byte data in hashData)
         {

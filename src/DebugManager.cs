@@ -49,6 +49,7 @@ public class DebugManager : MonoBehaviour
             // Stepping back from the first level wraps to the last.
             currentIndex = DebugTextAssets.Length - 1;
         }
+        PlayerPrefs.SetInt("DEBUG_INDEX", currentIndex);
         GameController.Instance.DebugStart ();
         LevelText.text = DebugTextAssets [currentIndex].name;
     }

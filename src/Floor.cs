@@ -83,12 +83,14 @@ public class Floor
             return DeepCopy();
         }
 
-        float xOffset = getXOffset(Units);
+        // getXOffset pads the list it is given, so it gets a copy and this floor stays as it is.
+        List<UnitType> units = new List<UnitType>(Units);
+        float xOffset = getXOffset(units);
 
         List<UnitType> mirroredUnits = new List<UnitType>();
-        for (int i = Units.Count - 1; i >= 0; i--)
+        for (int i = units.Count - 1; i >= 0; i--)
         {
-            mirroredUnits.Add(GetMirrorType(Units[i]));
+            mirroredUnits.Add(GetMirrorType(units[i]));
         }
 
         Floor floor = CopyFloor(mirroredUnits);

@@ -87,13 +87,17 @@ public class FloorController : Poolable
       }
       // The list is never cut below 4 entries. The unit type to drop is fixed by the counts taken
       // before this loop. List.Remove drops the first match and does nothing if none is left.
+      var removedCount = 0;
       for (var i = 0; i < toRemoveFromPlatform && myUnits.Count > 4; i++)
       {
-        myUnits.Remove(emptyCount > breakableCount ? UnitType.Empty : UnitType.BaseBreakable);
+        if (myUnits.Remove(emptyCount > breakableCount ? UnitType.Empty : UnitType.BaseBreakable))
+        {
+          removedCount++;
+        }
       }
       // Half the removed count is put back as Empty at the front, so the platform shifts right by
       // half the cut. Removing 5 inserts 2, because of integer division.
-      for (var i = 0; i < toRemoveFromPlatform/2; i++)
+      for (var i = 0; i < removedCount/2; i++)
       {
         myUnits.Insert(0, UnitType.Empty);
       }
@@ -762,7 +766,7 @@ public class FloorController : Poolable
     unitControllers.Sort((x, y) => (int)(x.gameObject.transform.position.x - y.gameObject.transform.position.x));
     List<PlatformData> toReturn = new List<PlatformData>();
     var index = 0;
-    var unitType = unitControllers[index].GetUnitType();
+    var unitType = unitControllers.Count > 0 ? unitControllers[index].GetUnitType() : UnitType.Empty;
     // Skip leading walls and gondolas, so the first platform starts at a base-type unit.
     while (index < unitControllers.Count && 
       (unitType == UnitType.LeftWall || 
@@ -773,7 +777,12 @@ public class FloorController : Poolable
         unitType == UnitType.GondolaRight))
     {
       index ++;
-      unitType = unitControllers[index].GetUnitType();
+      unitType = index < unitControllers.Count ? unitControllers[index].GetUnitType() : UnitType.Empty;
+    }
+    // A floor with no units, or only walls and gondolas, has no platform.
+    if (index == unitControllers.Count)
+    {
+      return toReturn;
     }
 
     var left = unitControllers[index].gameObject.transform.position.x;
@@ -805,10 +814,10 @@ public class FloorController : Poolable
       else
       {
         right = xPos;
-        if (i == unitControllers.Count - 1)
-        {
-          toReturn.Add(new PlatformData((left + right) / 2f, right - left + MyScreen.COLUMN_WIDTH));
-        }
+      }
+      if (i == unitControllers.Count - 1)
+      {
+        toReturn.Add(new PlatformData((left + right) / 2f, right - left + MyScreen.COLUMN_WIDTH));
       }
     }
     return toReturn;

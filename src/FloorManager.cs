@@ -234,7 +234,7 @@ public class FloorManager : MonoBehaviour
 
     public FloorController GetNextFloor(FloorController controller)
     {
-        return GetFloor(controller.FloorNumber);
+        return GetFloor(controller.FloorNumber + 1);
     }
 
     public FloorController GetPreviousFloor(FloorController controller)

@@ -6,13 +6,17 @@ public class GZipUtilPlugin
     {
         // Each call resolves the Java class by name, so this runs only on Android where that class
         // is available.
-        AndroidJavaClass javaClass = new AndroidJavaClass("com.tkyaji.gziputil.GZipUtil");
-        return javaClass.CallStatic<byte[]>("compress", data);
+        using (AndroidJavaClass javaClass = new AndroidJavaClass("com.tkyaji.gziputil.GZipUtil"))
+        {
+            return javaClass.CallStatic<byte[]>("compress", data);
+        }
     }
 
     public static byte[] Uncompress(byte[] data)
     {
-        AndroidJavaClass javaClass = new AndroidJavaClass("com.tkyaji.gziputil.GZipUtil");
-        return javaClass.CallStatic<byte[]>("uncompress", data);
+        using (AndroidJavaClass javaClass = new AndroidJavaClass("com.tkyaji.gziputil.GZipUtil"))
+        {
+            return javaClass.CallStatic<byte[]>("uncompress", data);
+        }
     }
 }

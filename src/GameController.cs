@@ -649,6 +649,7 @@ public class GameController : MonoBehaviour
 
         powerupUnits.Clear();
         ContinueAvailable = true;
+        UnitGondola.GondolaCounter = 0;
 
         levelCounter++;
         // levelCounter wraps around after the last text level asset. Note that the level actually

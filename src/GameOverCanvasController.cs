@@ -30,6 +30,7 @@ public class GameOverCanvasController : MonoBehaviour
     };
 
     private bool continueWasAvailable;
+    private bool restarting;
     private int currentScore;
 
     // Use this for initialization
@@ -48,6 +49,7 @@ public class GameOverCanvasController : MonoBehaviour
     public void Init(int score)
     {
         currentScore = score;
+        restarting = false;
         // The countdown uses scaled frame time, so a time scale of zero would freeze it.
         Time.timeScale = 1;
 
@@ -67,6 +69,7 @@ public class GameOverCanvasController : MonoBehaviour
             continueWasAvailable = false;
             ContinueButtonGroup.SetActive(false);
             currentState = STATE.IDLE;
+            continueTimer = CONTINUE_TIMER;
         }
 
         ScoreText.text = score.ToString();
@@ -155,6 +158,14 @@ public class GameOverCanvasController : MonoBehaviour
     /// </summary>
     void Restart()
     {
+        // One restart for each game over: a tap and the countdown's end can both ask for it
+        // while the interstitial is on its way.
+        if (restarting)
+        {
+            return;
+        }
+        restarting = true;
+
         if (continueWasAvailable)
         {
             ManagerBase<AnalyticsManager>.Instance.LogEvent(

@@ -52,6 +52,7 @@ public class Level
     public Level DeepCopy(CopyType copyType)
     {
         List<Floor> newFloors = null;
+        bool mirrored = false;
         if (MirrorCopy || copyType == CopyType.MIRROR_COPY)
         {
             newFloors = deepCopyMirrorCopy(AllFloors);
@@ -59,6 +60,8 @@ public class Level
         else if (Mirror || (copyType == CopyType.MIRROR && JumpPowerup == false))
         {
             newFloors = deepCopyMirror(AllFloors);
+            // deepCopyMirror copies levels with left-right panning unmirrored.
+            mirrored = PanLeftRightAmount == 0;
         }
         else
         {
@@ -71,9 +74,9 @@ public class Level
         level.Offscreen = Offscreen;
         level.ResizableCount = ResizableCount;
         level.Transition = Transition;
-        // When mirrored, gondola data is swapped on each floor and left unset on the new Level.
-        // Otherwise the Level keeps it.
-        if (Mirror || copyType == CopyType.MIRROR)
+        // When the floors were mirrored, gondola data is swapped on each floor and left unset on the
+        // new Level. Otherwise the Level keeps it.
+        if (mirrored)
         {
             foreach (Floor floor in newFloors)
             {

@@ -10,7 +10,7 @@ public class LoadFloorsScript
 
     public static Level LoadLevelFromFile(string fileName)
     {
-        var sr = Resources.Load("TestCsv") as TextAsset;
+        var sr = Resources.Load(fileName) as TextAsset;
         var level = sr.text;
 
         return ParseFloors(level);

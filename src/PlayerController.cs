@@ -590,6 +590,7 @@ public class PlayerController : MonoBehaviour
             speed = new Vector2(speed.x, 0);
             currentState = State.IDLE;
             consecutiveJumpCount = 0;
+            lastJumpFloor = -1;
             gameController.SetFloor(currentFloor, currentPos.x);
             transform.position = new Vector3(currentPos.x, currentFloor.GetBottomWallPos(currentPos.x), currentPos.z);
         }

@@ -4,6 +4,7 @@ using System;
 public class PowerupJump : Poolable, PowerupInterface
 {
 	bool visible = true;
+	Sprite sprite;
 	public void Collision ()
 	{
 	}
@@ -14,6 +15,11 @@ public class PowerupJump : Poolable, PowerupInterface
 
 	public void Init(Vector3 position){
 		visible = true;
+		// A pickup taken from the pool had its sprite cleared when it was collected.
+		if (sprite == null) {
+			sprite = this.gameObject.GetComponent<SpriteRenderer> ().sprite;
+		}
+		this.gameObject.GetComponent<SpriteRenderer> ().sprite = sprite;
 		this.gameObject.transform.position = position;
 		this.gameObject.SetActive (true);
 	}

@@ -15,7 +15,10 @@ public class UnlockCanvasConfettiController : MonoBehaviour
 	{
 		foreach (ParticleSystem particleSystem in ParticleSystems )
 		{
-			particleSystem.Play ();
+			if (particleSystem != null)
+			{
+				particleSystem.Play ();
+			}
 		}
 	}
 
@@ -23,8 +26,7 @@ public class UnlockCanvasConfettiController : MonoBehaviour
 	{
 		foreach (ParticleSystem particleSystem in ParticleSystems )
 		{
-			// Entries can be destroyed objects, so nulls are skipped here but not in
-			// InitParticleSystems.
+			// Entries can be destroyed objects, so nulls are skipped here as in InitParticleSystems.
 			if (particleSystem != null)
 			{
 				particleSystem.Clear ();

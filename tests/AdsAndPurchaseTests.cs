@@ -36,10 +36,15 @@ public class AdsAndPurchaseTests
         Play.Do("seconds 3");
         Assert.Contains("UnlockTitle", Play.Show());
         Assert.DoesNotContain(Play.Log, l => l.StartsWith("currentScore: "));
-        for (int i = 0; i < 20 && (Program.Find("OkButton") != null || GameController.CurrentState != GameState.RUNNING); i++)
+        for (int i = 0; i < 10 && GameController.CurrentState == GameState.GAME_OVER_ACHIEVEMENTS; i++)
         {
             Play.Do("click OkButton", "seconds 1");
         }
+        // Then the panel counts down from 5 s, though the first game over's countdown was stopped.
+        Play.Do("seconds 3");
+        Assert.Equal(GameState.GAME_OVER, GameController.CurrentState);
+        Assert.DoesNotContain(Play.Log, l => l.StartsWith("currentScore: "));
+        Play.Until(() => GameController.CurrentState == GameState.RUNNING, 6, "the restart");
         Assert.Single(Play.Log, l => l.StartsWith("currentScore: "));
         Assert.Single(Play.Log, l => l == "IronSource: showing interstitial");
         Assert.Equal(UnlockManager.Instance.gameData.UnlockedIds.Distinct(), UnlockManager.Instance.gameData.UnlockedIds);

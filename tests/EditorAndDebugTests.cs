@@ -30,6 +30,11 @@ public class EditorAndDebugTests
         Play.Errors.Clear();
         Assert.Empty(GameObject.FindGameObjectsWithTag("FloorPrefab"));
 
+        // A floor of walls alone, or of no units, has no platform but loads.
+        Play.Do("click LoadTextButton", "type LevelInputField l,r\\nx,x,x", "click LoadButton");
+        Play.NoErrors();
+        Assert.Equal(2, GameObject.FindGameObjectsWithTag("FloorPrefab").Length);
+
         Play.Do("click LoadTextButton", "type LevelInputField x,l,b,b,r\\nx,l,b,b,b,r", "click LoadButton", "click CopyButton");
         Assert.Equal("x,l,b,b,r\nx,l,b,b,b,r\n", GUIUtility.systemCopyBuffer);
 

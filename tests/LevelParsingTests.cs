@@ -71,8 +71,12 @@ public class LevelParsingTests
     [Fact]
     public void PowerupLevelsAreNotMirroredUnlessMarkedMirror()
     {
-        Level powerup = LoadFloorsScript.ParseFloors("l,j,b,r");
-        Assert.Equal(UnitType.LeftWall, powerup.DeepCopy(CopyType.MIRROR).AllFloors[0].Units[0]);
+        Level powerup = LoadFloorsScript.ParseFloors("gondola_left2\nl,j,b,r,gl");
+        Level copy = powerup.DeepCopy(CopyType.MIRROR);
+        Assert.Equal(UnitType.LeftWall, copy.AllFloors[0].Units[0]);
+        // The floors are not mirrored, so their gondolas keep their own side's data.
+        Assert.Equal(new List<int> { 2 }, copy.AllFloors[0].GondolaLeftData);
+        Assert.Equal(new List<int> { 2 }, copy.GondolaLeftData);
 
         Level marked = LoadFloorsScript.ParseFloors("mirror\nl,j,b,r");
         Assert.Equal(UnitType.RightWall, marked.DeepCopy(CopyType.MIRROR).AllFloors[0].Units.Last());

@@ -45,6 +45,16 @@ public class StartAndPlayTests
         Assert.True(FloorManager.Instance.GetMaxFloorNumber() > score + 10, "new floors are appended");
         Assert.Equal(GameController.GetTimeScale(score), Time.timeScale);
         Assert.True(Time.timeScale > 1f);
+        Assert.Equal(score + 1, FloorManager.Instance.GetNextFloor(FloorManager.Instance.GetFloor(score)).FloorNumber);
+
+        // A jump that comes back down on the top of the wall below lands, and a later tap on that
+        // floor still jumps.
+        GameController.Instance.InitDebugGameWithLevel(string.Join("\n", "x,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r",
+            "x,l,x,x,x,x,x,b,b,b,b,b,b,b,b,b,b,b,r", "l,x,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r", "x,l,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,b,r"));
+        Play.Do("tap", "frames 78", "tap", "seconds 2");
+        Assert.Equal(1, FloorManager.Instance.GetFloorNumberByPosition(ball.transform.position.y));
+        Play.Do("tap", "frames 30");
+        Assert.Equal(2, FloorManager.Instance.GetFloorNumberByPosition(ball.transform.position.y));
         Play.NoErrors();
     });
 
@@ -108,6 +118,30 @@ public class StartAndPlayTests
         Assert.DoesNotContain("GameOverScore", Play.Show());
         Play.NoErrors();
     });
+
+    [Fact]
+    public void ATapAsTheCountdownEndsRestartsOnce()
+    {
+        Fresh.Run(() => tapAsTheCountdownEnds(true));
+        Fresh.Run(() => tapAsTheCountdownEnds(false));
+    }
+
+    /// <summary>
+    /// Taps in the countdown's last frame, or in the frame after its end while the interstitial is
+    /// on its way.
+    /// </summary>
+    static void tapAsTheCountdownEnds(bool beforeItsEnd)
+    {
+        Play.Start();
+        SROptions.Current.DebugStartingLevel = 20;
+        GameController.Instance.InitDebugGameWithLevel(BreakableFloors);
+        Play.Until(() => GameController.CurrentState == GameState.GAME_OVER, 10, "game over");
+        UnityEngine.UI.Image ring = Play.Get<UnityEngine.UI.Image>("Countdown");
+        Play.Until(() => beforeItsEnd ? ring.fillAmount < 0.004f : Play.Log.Any(l => l.StartsWith("currentScore: ")), 6, "the countdown's end");
+        Play.Do("tap", "seconds 5");
+        Assert.Single(Play.Log, l => l.StartsWith("currentScore: "));
+        Play.NoErrors();
+    }
 
     [Fact]
     public void PauseAndResumeFromEveryWayIn() => Fresh.Run(() =>

@@ -32,10 +32,17 @@ namespace UnityEngine
 
     public delegate void AndroidJavaRunnable();
 
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         internal readonly Type javaType;
         internal readonly object instance;
+
+        /// <summary>
+        /// Unity releases the Java reference here; with no Java VM there is none to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
 
         public AndroidJavaObject(string className, params object[] args)
         {
