@@ -58,7 +58,7 @@ public class CameraController : MonoBehaviour
         if(Camera.main.aspect < 0.5625f)
         {
             float tempMultiplier = 0.5625f / Camera.main.aspect;
-            Constants.CAMERA_SIZE = 990f * tempMultiplier;
+            Constants.CAMERA_SIZE = Constants.BASE_CAMERA_SIZE * tempMultiplier;
             Camera.main.orthographicSize = Constants.CAMERA_SIZE;
         }
     }

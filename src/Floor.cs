@@ -107,9 +107,9 @@ public class Floor
         float xOffset = 0f;
 
         // Pad the floor up to the minimum width.
-        if (units.Count < 20)
+        if (units.Count < Constants.COLUMN_COUNT)
         {
-            for (int i = units.Count; i < 20; i++)
+            for (int i = units.Count; i < Constants.COLUMN_COUNT; i++)
             {
                 units.Add(UnitType.Empty);
             }
@@ -124,9 +124,9 @@ public class Floor
             }
         }
 
-        if (units.Count - jumpPowerupCount > 20)
+        if (units.Count - jumpPowerupCount > Constants.COLUMN_COUNT)
         {
-            xOffset = (units.Count - jumpPowerupCount - 20) * -MyScreen.COLUMN_WIDTH;
+            xOffset = (units.Count - jumpPowerupCount - Constants.COLUMN_COUNT) * -MyScreen.COLUMN_WIDTH;
         }
 
         return xOffset;

@@ -222,7 +222,7 @@ public class FloorController : Poolable
     {
       case UnitType.JumpPowerup:
         GameObject o = Instantiate(PowerupJumpPrefab);
-        o.name = "UnitJumpPowerup";
+        o.name = Constants.UNIT_JUMP_POWERUP;
         o.GetComponent<PowerupJump>().Init(new Vector3(xPos, yPos, 0));
         GameController.Instance.AddPowerup(o.GetComponent<PowerupJump>());
         return;
@@ -240,7 +240,7 @@ public class FloorController : Poolable
         break;
       case UnitType.Base:
         unitController = PoolManager.Instance.Get<UnitWall>();
-        unitController.name = "UnitBase";
+        unitController.name = Constants.UNIT_BASE;
         // A plain base takes an end-cap shape from its neighbours. It becomes BaseLeft after a
         // solid unit that is not a left wall base or powerup. Otherwise it becomes BaseRight
         // before a matching solid unit. With no such neighbour it stays Base.
@@ -266,44 +266,44 @@ public class FloorController : Poolable
         break;
       case UnitType.LeftWall:
         unitController = PoolManager.Instance.Get<UnitWall>();
-        unitController.name = "UnitLeftWall";
+        unitController.name = Constants.UNIT_LEFT_WALL;
         unitController.GetComponent<UnitWall>().SetType(UnitType.LeftWall);
         unitControllers.Add(unitController.GetComponent<UnitWall>());
         break;
       case UnitType.RightWall:
         unitController = PoolManager.Instance.Get<UnitWall>();
-        unitController.name = "UnitRightWall";
+        unitController.name = Constants.UNIT_RIGHT_WALL;
         unitController.GetComponent<UnitWall>().SetType(UnitType.RightWall);
         unitControllers.Add(unitController.GetComponent<UnitWall>());
         break;
       case UnitType.GondolaLeft:
         unitController = PoolManager.Instance.Get<UnitGondola>();
         ((UnitGondola)unitController).Left = true;
-        unitController.name = "UnitGondolaLeft";
+        unitController.name = Constants.UNIT_GONDOLA_LEFT;
         unitController.GetComponent<UnitGondola>().init(FloorNumber, floor.GondolaLeftData);
         break;
       case UnitType.GondolaRight:
         unitController = PoolManager.Instance.Get<UnitGondola>();
         ((UnitGondola)unitController).Left = false;
-        unitController.name = "UnitGondolaRight";
+        unitController.name = Constants.UNIT_GONDOLA_RIGHT;
         unitController.GetComponent<UnitGondola>().init(FloorNumber, floor.GondolaRightData);
         break;
       case UnitType.LeftWallBreakable:
         unitController = PoolManager.Instance.Get<UnitBreakable>();
         unitController.GetComponent<UnitBreakable>().SetType(UnitType.LeftWallBreakable);
-        unitController.name = "UnitLeftWallBreakable";
+        unitController.name = Constants.UNIT_LEFT_WALL_BREAKABLE;
         unitControllers.Add(unitController.GetComponent<UnitBreakable>());
         break;
       case UnitType.RightWallBreakable:
         unitController = PoolManager.Instance.Get<UnitBreakable>();
         unitController.GetComponent<UnitBreakable>().SetType(UnitType.RightWallBreakable);
-        unitController.name = "UnitRightWallBreakable";
+        unitController.name = Constants.UNIT_RIGHT_WALL_BREAKABLE;
         unitControllers.Add(unitController.GetComponent<UnitBreakable>());
         break;
       case UnitType.BaseBreakable:
         unitController = PoolManager.Instance.Get<UnitBreakable>();
         unitController.GetComponent<UnitBreakable>().SetType(UnitType.BaseBreakable);
-        unitController.name = "UnitBaseBreakable";
+        unitController.name = Constants.UNIT_BASE_BREAKABLE;
         unitControllers.Add(unitController.GetComponent<UnitBreakable>());
         break;
       case UnitType.LeftWallBase:
@@ -877,17 +877,17 @@ public class FloorController : Poolable
 
       switch (unit.name)
       {
-        case "UnitBase":
-          toReturn += "b";
+        case Constants.UNIT_BASE:
+          toReturn += Constants.BASE_ENCODING;
           break;
-        case "UnitLeftWall":
-          toReturn += "l";
+        case Constants.UNIT_LEFT_WALL:
+          toReturn += Constants.LEFT_WALL_ENCODING;
           break;
-        case "UnitRightWall":
-          toReturn += "r";
+        case Constants.UNIT_RIGHT_WALL:
+          toReturn += Constants.RIGHT_WALL_ENCODING;
           break;
-        case "UnitEmpty":
-          toReturn += "x";
+        case Constants.UNIT_EMPTY:
+          toReturn += Constants.EMPTY_ENCODING;
           break;
       }
 

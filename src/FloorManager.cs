@@ -301,14 +301,14 @@ public class FloorManager : MonoBehaviour
     public static bool IsNextFloorSafetyZone(FloorController floor)
     {
         // A number ending in 9 means the floor after it ends in 0, which makes it a safety floor.
-        return floor.FloorNumber % 10 == 9;
+        return floor.FloorNumber % Constants.SAFETY_INCREMENT == 9;
     }
 
     public static bool IsFloorSafeyZone(FloorController floor)
     {
         if (floor.FloorNumber == 0)
             return true;
-        return floor.FloorNumber % 10 == 0;
+        return floor.FloorNumber % Constants.SAFETY_INCREMENT == 0;
     }
 
     public static bool IsFloorAverageScore(FloorController floor)
@@ -340,7 +340,7 @@ public class FloorManager : MonoBehaviour
         {
             return GetFloor(0);
         }
-        int currentRemainder = currentFloor.FloorNumber % 10;
+        int currentRemainder = currentFloor.FloorNumber % Constants.SAFETY_INCREMENT;
         // Rounds down to the last multiple of ten, so floor 37 maps to floor 30.
         int otherFloor = currentFloor.FloorNumber - currentRemainder;
         return GetFloor(otherFloor);

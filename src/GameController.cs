@@ -406,7 +406,7 @@ public class GameController : MonoBehaviour
         // or safety zone handling.
         Time.timeScale = GetTimeScale(currentFloor.FloorNumber);
 
-        if ((newFloor != null ) && ((floorManager.GetMaxFloorNumber() - newFloor.FloorNumber) < 11))
+        if ((newFloor != null ) && ((floorManager.GetMaxFloorNumber() - newFloor.FloorNumber) < Constants.CREATE_FLOOR_COUNT))
         {
             appendNonOffscreenFloors();
         }
@@ -475,7 +475,7 @@ public class GameController : MonoBehaviour
 
             // Fewer than 11 floors left above the current one triggers appending. Otherwise,
             // floors more than 20 below the current one are returned to the pool.
-            if ((newFloor != null) && ((floorManager.GetMaxFloorNumber() - newFloor.FloorNumber) < 11))
+            if ((newFloor != null) && ((floorManager.GetMaxFloorNumber() - newFloor.FloorNumber) < Constants.CREATE_FLOOR_COUNT))
             {
                 appendfloors();
             }
@@ -544,7 +544,7 @@ public class GameController : MonoBehaviour
     {
         // Continue resumes 10 floors above the base floor of the highest floor reached. For
         // example, if the base floor of maxFloor is 140, play resumes at floor 150.
-        int continueFloorNumber = floorManager.GetBaseFloor(floorManager.GetFloor(maxFloor)).FloorNumber + 10;
+        int continueFloorNumber = floorManager.GetBaseFloor(floorManager.GetFloor(maxFloor)).FloorNumber + Constants.SAFETY_INCREMENT;
         playerController.ContinueAtFloor(continueFloorNumber);
         CurrentScoreText.text = continueFloorNumber.ToString();
         CurrentState = GameState.RUNNING;
@@ -683,7 +683,7 @@ public class GameController : MonoBehaviour
     public void EndBoostStart()
     {
         // Reset the timer to 10 minutes again
-        UnlockManager.Instance.gameData.BoostStartFinishTime = DateTime.Now.AddMinutes(10).ToBinary();
+        UnlockManager.Instance.gameData.BoostStartFinishTime = DateTime.Now.AddMinutes(Constants.BOOST_START_TOTAL_TIME).ToBinary();
         Debug.Log("EndBoostStarget called. Setting BoostStartFinishTime to: " + DateTime.FromBinary(UnlockManager.Instance.gameData.BoostStartFinishTime));
     }
 

@@ -28,43 +28,43 @@ public class Helper
     /// </summary>
     public static int GetNextSafetyFloorNumber(int currentFloorNumber)
     {
-        int roundingInt = 10 - (currentFloorNumber % 10);
+        int roundingInt = Constants.SAFETY_INCREMENT - (currentFloorNumber % Constants.SAFETY_INCREMENT);
         int highestNextFloor = currentFloorNumber + roundingInt;
 
         if (highestNextFloor == currentFloorNumber)
         {
-            highestNextFloor = highestNextFloor + 10;
+            highestNextFloor = highestNextFloor + Constants.SAFETY_INCREMENT;
         }
         return highestNextFloor;
     }
 
     public static int GetBoostStartFloorNumber(int highscore)
     {
-        if (highscore <= 200)
+        if (highscore <= Constants.BOOST_START_HIGHSCORE_BASE)
         {
             return 100;
         }
 
-        float farthestFloorPercent = 0.75f;
+        float farthestFloorPercent = Constants.BOOST_START_END_PERCENTAGE;
 
-        if (highscore >= 1000)
+        if (highscore >= Constants.BOOST_START_HIGHSCORE_MAX)
         {
-            farthestFloorPercent = 0.75f;
+            farthestFloorPercent = Constants.BOOST_START_END_PERCENTAGE;
         }
         else
         {
             // Between 200 and 1000 the percent rises linearly from 0.5 to 0.75; at 600 it is
             // 0.625.
             int range = 800;
-            float percentRange = 1f - 0.75f;
-            float valueAtZeroFloors = 0.75f - percentRange;
+            float percentRange = Constants.BOOST_START_END_PERCENTAGE - Constants.BOOST_START_START_PERCENTAGE;
+            float valueAtZeroFloors = Constants.BOOST_START_END_PERCENTAGE - percentRange;
             float scaleScore = percentRange / range;
-            farthestFloorPercent = ((highscore - 200) * scaleScore) + valueAtZeroFloors;
+            farthestFloorPercent = ((highscore - Constants.BOOST_START_HIGHSCORE_BASE) * scaleScore) + valueAtZeroFloors;
         }
 
         int farthestFloorNumber = Mathf.CeilToInt(highscore * farthestFloorPercent);
         //Find the previous safety floor down 10, as we have to generate a few floors after the farthest floor
-        int safeFloorNumber = Mathf.Min(GetNextSafetyFloorNumber(farthestFloorNumber) - 10, 1500);
+        int safeFloorNumber = Mathf.Min(GetNextSafetyFloorNumber(farthestFloorNumber) - Constants.SAFETY_INCREMENT, 1500);
 
         return safeFloorNumber;
     }

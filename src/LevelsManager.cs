@@ -69,8 +69,8 @@ public class LevelsManager
         // are eligible at once.
         gondolaCounter = splitCounter = offscreenCounter = jumpCounter = 0;
         offscreenCounter = 3;
-        jumpCounter = 12;
-        jumpCounter = 12;
+        jumpCounter = Constants.MINIMUM_JUMP_POWERUP;
+        jumpCounter = Constants.MINIMUM_JUMP_POWERUP;
     }
 
 
@@ -148,7 +148,7 @@ public class LevelsManager
 
 		// Roughly a 15% chance below floor 100, once 12 levels have passed since the last powerup.
 		// If no powerup level fits, a regular pick follows.
-		if (floorNumber < 100 && jumpCounter >= 12 && Random.value >= .85f)
+		if (floorNumber < 100 && jumpCounter >= Constants.MINIMUM_JUMP_POWERUP && Random.value >= .85f)
 		{
 			chosenLevel = GetNextPowerupLevel(size, floorNumber);
 		}
@@ -159,8 +159,8 @@ public class LevelsManager
 		    // argument increments it. Split levels are excluded for 8 picks after a split, and
 		    // also while jumpCounter is at most 9. The first 4 picks after a split must be
 		    // AfterDualFloor levels. No counter advances when the powerup branch picks.
-		    chosenLevel = GetNextLevelExcluding(size, floorNumber, ++splitCounter <= 8 || !(jumpCounter > 9), splitCounter <= 4,
-			    ++offscreenCounter <= 5, ++gondolaCounter <= 5, ++jumpCounter <= 12);
+		    chosenLevel = GetNextLevelExcluding(size, floorNumber, ++splitCounter <= Constants.MINIMUM_GAP_SPLIT || !(jumpCounter > 9), splitCounter <= Constants.MINIMUM_AFTER_DUAL,
+			    ++offscreenCounter <= Constants.MINIMUM_GAP_OFFSCREEN, ++gondolaCounter <= Constants.MINIMUM_GAP_GONDOLAS, ++jumpCounter <= Constants.MINIMUM_JUMP_POWERUP);
 	    }
 
 	    // Any dual level also resets offscreenCounter, even one that is not offscreen.
@@ -275,12 +275,12 @@ public class LevelsManager
         // number is not checked here.
         if (LevelsPool.Where(level =>
                 (level.Size == size || level.ResizableCount >= size - 2)
-                && (splitCounter >= 8 || !level.Offscreen)
+                && (splitCounter >= Constants.MINIMUM_GAP_SPLIT || !level.Offscreen)
                 && (level.Transition || level.RegularTransition)).ToList().Count == 0)
         {
             var levelsToRemove = AllLevels.Where(level =>
                     (level.Size == size || level.ResizableCount >= size - 2)
-                    && (splitCounter >= 8 || !level.Offscreen)
+                    && (splitCounter >= Constants.MINIMUM_GAP_SPLIT || !level.Offscreen)
                     && (level.Transition || level.RegularTransition)).ToList();
             foreach (var levelToRemove in levelsToRemove)
             {
@@ -291,7 +291,7 @@ public class LevelsManager
         var levelsToChooseFrom =
             LevelsPool.Where(level =>
                 (level.Size == size || level.ResizableCount >= size - 2)
-                && (splitCounter >= 8 || !level.Offscreen)
+                && (splitCounter >= Constants.MINIMUM_GAP_SPLIT || !level.Offscreen)
                 && (level.Transition || level.RegularTransition)).ToList();
         Level chosenLevel = levelsToChooseFrom[Random.Range(0, levelsToChooseFrom.Count)];
         LevelsPool.Remove(chosenLevel);

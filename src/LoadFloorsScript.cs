@@ -88,7 +88,7 @@ public class LoadFloorsScript
                 {
                     camera = CameraDictionary[data];
                 }
-                else if (data.Equals("pan_random"))
+                else if (data.Equals(Constants.CONFIG_PAN_RANDOM))
                 {
                     // Unity's integer Range excludes the upper bound, so this is always 2 before
                     // the sign flip, giving a pan of 2 or -2.
@@ -98,86 +98,86 @@ public class LoadFloorsScript
                         panAmount *= -1;
                     }
                 }
-                else if (data.Contains("minimum_resizable_size"))
+                else if (data.Contains(Constants.CONFIG_MINIMUM_RESIZABLE_SIZE))
                 {
                     // Reads exactly two characters after the prefix, e.g.
                     // "minimum_resizable_size12" gives 12; a failed parse sets 0, not the
                     // int.MaxValue default.
-                    int.TryParse(data.Substring("minimum_resizable_size".Length, 2), out minimumResizableSize);
+                    int.TryParse(data.Substring(Constants.CONFIG_MINIMUM_RESIZABLE_SIZE.Length, 2), out minimumResizableSize);
                 }
-                else if (data.Equals("pan_left_random"))
+                else if (data.Equals(Constants.CONFIG_PAN_LEFT_RANDOM))
                 {
                     // Integer Range excludes the max: a left pan of 6, 7 or 8, stored as negative.
                     panAmount = UnityEngine.Random.Range(6, 9) * -1;
                 }
-                else if (data.Equals("pan_right_random"))
+                else if (data.Equals(Constants.CONFIG_PAN_RIGHT_RANDOM))
                 {
                     // Right pan of 4, 5 or 6.
                     panAmount = UnityEngine.Random.Range(4, 7);
                 }
-                else if (data.Equals("pan_left_random_wide"))
+                else if (data.Equals(Constants.CONFIG_PAN_LEFT_RANDOM_WIDE))
                 {
                     // Left pan of 4 to 8, stored as negative.
                     panAmount = UnityEngine.Random.Range(4, 9) * -1;
                 }
-                else if (data.Contains("pan_left_right"))
+                else if (data.Contains(Constants.CONFIG_PAN_LEFT_RIGHT))
                 {
                     // Reads exactly one digit after the prefix, e.g. "pan_left_right3" gives 3; a
                     // failed parse leaves 0.
-                    int.TryParse(data.Substring("pan_left_right".Length, 1), out panLeftRightData);
+                    int.TryParse(data.Substring(Constants.CONFIG_PAN_LEFT_RIGHT.Length, 1), out panLeftRightData);
                     dualFloor = true;
                 }
-                else if (data.Contains("pan_left"))
+                else if (data.Contains(Constants.CONFIG_PAN_LEFT))
                 {
-                    int.TryParse(data.Substring("pan_left".Length, 1), out panAmount);
+                    int.TryParse(data.Substring(Constants.CONFIG_PAN_LEFT.Length, 1), out panAmount);
                     panAmount *= -1;
                 }
-                else if (data.Contains("pan_right"))
+                else if (data.Contains(Constants.CONFIG_PAN_RIGHT))
                 {
-                    int.TryParse(data.Substring("pan_right".Length, 1), out panAmount);
+                    int.TryParse(data.Substring(Constants.CONFIG_PAN_RIGHT.Length, 1), out panAmount);
                 }
-                else if (data == "mirror")
+                else if (data == Constants.CONFIG_MIRROR)
                 {
                     mirror = true;
                 }
-                else if (data == "transition")
+                else if (data == Constants.CONFIG_TRANSITION)
                 {
                     transition = true;
                 }
-                else if (data == "regular_transition")
+                else if (data == Constants.CONFIG_REGULAR_TRANSITION)
                 {
                     regularTransition = true;
                 }
-                else if (data.Contains("gondola_left"))
+                else if (data.Contains(Constants.CONFIG_GONDOLA_LEFT))
                 {
                     // Length of the text after the prefix, so the Substring below takes everything
                     // up to the end of the token.
-                    var gondolaIndex = data.Count() - "gondola_left".Count();
-                    gondolaLeftData = Helper.ParseConfigInts(data.Substring("gondola_left".Count(), gondolaIndex));
+                    var gondolaIndex = data.Count() - Constants.CONFIG_GONDOLA_LEFT.Count();
+                    gondolaLeftData = Helper.ParseConfigInts(data.Substring(Constants.CONFIG_GONDOLA_LEFT.Count(), gondolaIndex));
                 }
-                else if (data.Contains("gondola_right"))
+                else if (data.Contains(Constants.CONFIG_GONDOLA_RIGHT))
                 {
-                    var gondolaIndex = data.Count() - "gondola_right".Count();
-                    gondolaRightData = Helper.ParseConfigInts(data.Substring("gondola_right".Count(), gondolaIndex));
+                    var gondolaIndex = data.Count() - Constants.CONFIG_GONDOLA_RIGHT.Count();
+                    gondolaRightData = Helper.ParseConfigInts(data.Substring(Constants.CONFIG_GONDOLA_RIGHT.Count(), gondolaIndex));
                 }
-                else if (data == "mirror_copy")
+                else if (data == Constants.CONFIG_MIRROR_COPY)
                 {
                     mirrorCopy = true;
                     dualFloor = true;
                 }
-                else if (data == "starter")
+                else if (data == Constants.CONFIG_STARTER)
                 {
                     starter = true;
                 }
-                else if (data == "after_dual_floor")
+                else if (data == Constants.CONFIG_AFTER_DUAL_FLOOR)
                 {
                     afterDual = true;
                 }
-                else if (data.Contains("max_floor"))
+                else if (data.Contains(Constants.CONFIG_MAX_FLOOR))
                 {
                     // Reads exactly four characters, e.g. "max_floor0040" gives 40; a shorter
                     // suffix makes Substring throw.
-                    int.TryParse(data.Substring("max_floor".Length, 4), out maxFloor);
+                    int.TryParse(data.Substring(Constants.CONFIG_MAX_FLOOR.Length, 4), out maxFloor);
                 }
             }
         }
@@ -205,11 +205,11 @@ public class LoadFloorsScript
                 {
                     unitType = PairDictionary[unitText];
                     units.Add(unitType);
-                    if (unitText == "j")
+                    if (unitText == Constants.POWERUP_JUMP_ENCODING)
                     {
                         jumpPowerup = true;
                     }
-                    else if (unitText == "gl")
+                    else if (unitText == Constants.GONDOLA_LEFT_ENCODING)
                     {
                         gondolaLevel = true;
                     }
@@ -314,53 +314,53 @@ public class LoadFloorsScript
     public static string GetMirrorType(string type)
     {
         var mirror = type;
-        if (type == "l")
+        if (type == Constants.LEFT_WALL_ENCODING)
         {
-            mirror = "r";
+            mirror = Constants.RIGHT_WALL_ENCODING;
         }
-        else if (type == "l_")
+        else if (type == Constants.LEFT_WALL_BASE_ENCODING)
         {
-            mirror = "_r";
+            mirror = Constants.RIGHT_WALL_BASE_ENCODING;
         }
-        else if (type == "l:")
+        else if (type == Constants.LEFT_WALL_BREAKABLE_ENCODING)
         {
-            mirror = ":r";
+            mirror = Constants.RIGHT_WALL_BREAKABLE_ENCODING;
         }
-        else if (type == "l…")
+        else if (type == Constants.LEFT_WALL_BASE_BREAKABLE_ENCODING)
         {
-            mirror = "…r";
+            mirror = Constants.RIGHT_WALL_BASE_BREAKABLE_ENCODING;
         }
-        else if (type == ":_")
+        else if (type == Constants.LEFT_WALL_BREAKABLE_BASE_ENCODING)
         {
-            mirror = "_:";
+            mirror = Constants.RIGHT_WALL_BREAKABLE_BASE_ENCODING;
         }
-        else if (type == ":…")
+        else if (type == Constants.LEFT_WALL_BREAKABLE_BASE_BREAKABLE_ENCODING)
         {
-            mirror = "…:";
+            mirror = Constants.RIGHT_WALL_BREAKABLE_BASE_BREAKABLE_ENCODING;
         }
-        else if (type == "r")
+        else if (type == Constants.RIGHT_WALL_ENCODING)
         {
-            mirror = "l";
+            mirror = Constants.LEFT_WALL_ENCODING;
         }
-        else if (type == "_r")
+        else if (type == Constants.RIGHT_WALL_BASE_ENCODING)
         {
-            mirror = "l_";
+            mirror = Constants.LEFT_WALL_BASE_ENCODING;
         }
-        else if (type == ":r")
+        else if (type == Constants.RIGHT_WALL_BREAKABLE_ENCODING)
         {
-            mirror = "l:";
+            mirror = Constants.LEFT_WALL_BREAKABLE_ENCODING;
         }
-        else if (type == "…r")
+        else if (type == Constants.RIGHT_WALL_BASE_BREAKABLE_ENCODING)
         {
-            mirror = "l…";
+            mirror = Constants.LEFT_WALL_BASE_BREAKABLE_ENCODING;
         }
-        else if (type == "_:")
+        else if (type == Constants.RIGHT_WALL_BREAKABLE_BASE_ENCODING)
         {
-            mirror = ":_";
+            mirror = Constants.LEFT_WALL_BREAKABLE_BASE_ENCODING;
         }
-        else if (type == "…:")
+        else if (type == Constants.RIGHT_WALL_BREAKABLE_BASE_BREAKABLE_ENCODING)
         {
-            mirror = ":…";
+            mirror = Constants.LEFT_WALL_BREAKABLE_BASE_BREAKABLE_ENCODING;
         }
         return mirror;
     }
@@ -374,7 +374,7 @@ public class LoadFloorsScript
         int count = unitsText.Count;
         for (int i = 0; i < gapCount; i++)
         {
-            unitsText.Add("x");
+            unitsText.Add(Constants.EMPTY_ENCODING);
         }
         for (int i = 0; i < count; i++)
         {
@@ -389,7 +389,7 @@ public class LoadFloorsScript
     {
         for (int i = unitsText.Count - 1; i >= 0; i--)
         {
-            if (unitsText[i] == "x")
+            if (unitsText[i] == Constants.EMPTY_ENCODING)
             {
                 unitsText.RemoveAt(i);
             }
@@ -403,26 +403,26 @@ public class LoadFloorsScript
     public static void InitDictionary()
     {
         PairDictionary = new Dictionary<string, UnitType>();
-        PairDictionary.Add("b", UnitType.Base);
-        PairDictionary.Add("_", UnitType.Base);
-        PairDictionary.Add("l", UnitType.LeftWall);
-        PairDictionary.Add("r", UnitType.RightWall);
-        PairDictionary.Add("gl", UnitType.GondolaLeft);
-        PairDictionary.Add("gr", UnitType.GondolaRight);
-        PairDictionary.Add("l:", UnitType.LeftWallBreakable);
-        PairDictionary.Add(":r", UnitType.RightWallBreakable);
-        PairDictionary.Add("…", UnitType.BaseBreakable);
-        PairDictionary.Add("x", UnitType.Empty);
-        PairDictionary.Add("j", UnitType.JumpPowerup);
+        PairDictionary.Add(Constants.BASE_ENCODING, UnitType.Base);
+        PairDictionary.Add(Constants.BASE_ENCODING2, UnitType.Base);
+        PairDictionary.Add(Constants.LEFT_WALL_ENCODING, UnitType.LeftWall);
+        PairDictionary.Add(Constants.RIGHT_WALL_ENCODING, UnitType.RightWall);
+        PairDictionary.Add(Constants.GONDOLA_LEFT_ENCODING, UnitType.GondolaLeft);
+        PairDictionary.Add(Constants.GONDOLA_RIGHT_ENCODING, UnitType.GondolaRight);
+        PairDictionary.Add(Constants.LEFT_WALL_BREAKABLE_ENCODING, UnitType.LeftWallBreakable);
+        PairDictionary.Add(Constants.RIGHT_WALL_BREAKABLE_ENCODING, UnitType.RightWallBreakable);
+        PairDictionary.Add(Constants.BASE_BREAKABLE_ENCODING, UnitType.BaseBreakable);
+        PairDictionary.Add(Constants.EMPTY_ENCODING, UnitType.Empty);
+        PairDictionary.Add(Constants.POWERUP_JUMP_ENCODING, UnitType.JumpPowerup);
 
-        PairDictionary.Add("l_", UnitType.LeftWallBase);
-        PairDictionary.Add("l…", UnitType.LeftWallBaseBreakable);
-        PairDictionary.Add(":_", UnitType.LeftWallBreakableBase);
-        PairDictionary.Add(":…", UnitType.LeftWallBreakableBaseBreakable);
-        PairDictionary.Add("_r", UnitType.RightWallBase);
-        PairDictionary.Add("…r", UnitType.RightWallBaseBreakable);
-        PairDictionary.Add("_:", UnitType.RightWallBreakableBase);
-        PairDictionary.Add("…:", UnitType.RightWallBreakableBaseBreakable);
+        PairDictionary.Add(Constants.LEFT_WALL_BASE_ENCODING, UnitType.LeftWallBase);
+        PairDictionary.Add(Constants.LEFT_WALL_BASE_BREAKABLE_ENCODING, UnitType.LeftWallBaseBreakable);
+        PairDictionary.Add(Constants.LEFT_WALL_BREAKABLE_BASE_ENCODING, UnitType.LeftWallBreakableBase);
+        PairDictionary.Add(Constants.LEFT_WALL_BREAKABLE_BASE_BREAKABLE_ENCODING, UnitType.LeftWallBreakableBaseBreakable);
+        PairDictionary.Add(Constants.RIGHT_WALL_BASE_ENCODING, UnitType.RightWallBase);
+        PairDictionary.Add(Constants.RIGHT_WALL_BASE_BREAKABLE_ENCODING, UnitType.RightWallBaseBreakable);
+        PairDictionary.Add(Constants.RIGHT_WALL_BREAKABLE_BASE_ENCODING, UnitType.RightWallBreakableBase);
+        PairDictionary.Add(Constants.RIGHT_WALL_BREAKABLE_BASE_BREAKABLE_ENCODING, UnitType.RightWallBreakableBaseBreakable);
         // An empty cell, as from ",,", counts as Empty rather than being taken as a repeat count.
         PairDictionary.Add(string.Empty, UnitType.Empty);
     }

@@ -66,12 +66,12 @@ public class UnitBreakable : UnitController, SpecialUnitInterface {
 	void updateBeingDestroyed(){
 		breakingTimer += Time.deltaTime;
 		// The break takes 0.4 s, after which the unit stops colliding.
-		if (breakingTimer >= .4f) {
-			breakingTimer = .4f;
+		if (breakingTimer >= Constants.BREAKABLE_BREAK_TIME) {
+			breakingTimer = Constants.BREAKABLE_BREAK_TIME;
 			currentState = STATE.INACTIVE;
 		}
 		// Divides by 0.5 rather than 0.4, so the color starts at 0.8 of the base and ends at 0.
-		GetComponent<SpriteRenderer> ().color = baseColor * (.4f - breakingTimer) / .5f;
+		GetComponent<SpriteRenderer> ().color = baseColor * (Constants.BREAKABLE_BREAK_TIME - breakingTimer) / .5f;
 	}
 
 	public void Reset(){

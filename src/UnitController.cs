@@ -29,11 +29,11 @@ public abstract class UnitController : Poolable {
 	/// Hit only within a 13-unit band just past the edge, with the ball's half-width taken as 40.
 	/// </summary>
 	public virtual bool IsCollisionFromLeft(float xPosition){
-		return xPosition + 40f <= GetRight() && xPosition + 40f + 13f > GetRight();
+		return xPosition + Constants.PLAYER_RADIUS <= GetRight() && xPosition + Constants.PLAYER_RADIUS + 13f > GetRight();
 	}
 
 	public virtual bool IsCollisionFromRight(float xPosition){
-		return xPosition - 40f >= GetLeft() && xPosition - 40f - 13f < GetLeft();
+		return xPosition - Constants.PLAYER_RADIUS >= GetLeft() && xPosition - Constants.PLAYER_RADIUS - 13f < GetLeft();
 	}
 
 	public virtual bool IsCollisionFromTop(Vector3 position){

@@ -68,13 +68,13 @@ public class UnitGondola : UnitController, SpecialUnitInterface {
 	}
 
 	override public bool IsCollisionFromLeft(float xPosition){
-		return xPosition + 40f - 13f <= gameObject.transform.position.x - RADIUS 
-			&& xPosition + 40f > gameObject.transform.position.x - RADIUS;
+		return xPosition + Constants.PLAYER_RADIUS - 13f <= gameObject.transform.position.x - RADIUS 
+			&& xPosition + Constants.PLAYER_RADIUS > gameObject.transform.position.x - RADIUS;
 	}
 
 	override public bool IsCollisionFromRight(float xPosition){
-		return xPosition - 40f + 13f >= gameObject.transform.position.x + RADIUS 
-			&& xPosition - 40f < gameObject.transform.position.x + RADIUS;
+		return xPosition - Constants.PLAYER_RADIUS + 13f >= gameObject.transform.position.x + RADIUS 
+			&& xPosition - Constants.PLAYER_RADIUS < gameObject.transform.position.x + RADIUS;
 	}
 
 	override public void Collision(Action<CollisionType> callback){

@@ -38,25 +38,25 @@ public class UnitPrefabController : MonoBehaviour
         {
             case 0:
                 {
-                    this.gameObject.name = "UnitLeftWall";
+                    this.gameObject.name = Constants.UNIT_LEFT_WALL;
                     unitType = UnitType.LeftWall;
                     break;
                 }
             case 1:
                 {
-                    this.gameObject.name = "UnitBase";
+                    this.gameObject.name = Constants.UNIT_BASE;
                     unitType = UnitType.Base;
                     break;
                 }
             case 2:
                 {
-                    this.gameObject.name = "UnitRightWall";
+                    this.gameObject.name = Constants.UNIT_RIGHT_WALL;
                     unitType = UnitType.RightWall;
                     break;
                 }
             case 3:
                 {
-                    this.gameObject.name = "UnitEmpty";
+                    this.gameObject.name = Constants.UNIT_EMPTY;
                     unitType = UnitType.Empty;
                     break;
                 }

@@ -34,11 +34,11 @@ public class UnitWall : UnitController {
 		if (collisionType == UnitType.LeftWall) {
 			// When the ball straddles the wall's outer edge, the landing surface is the wall top
 			// at 0.95 of a row.
-			if ((xPosition - 40f) < GetLeft () && (xPosition + 40f) > GetLeft ()) {
+			if ((xPosition - Constants.PLAYER_RADIUS) < GetLeft () && (xPosition + Constants.PLAYER_RADIUS) > GetLeft ()) {
 				return gameObject.transform.position.y + MyScreen.ROW_HEIGHT * .95f;
 			}
 		} else if (collisionType == UnitType.RightWall) {
-			if ((xPosition + 40f) > GetRight () && (xPosition - 40f) < GetRight ()) {
+			if ((xPosition + Constants.PLAYER_RADIUS) > GetRight () && (xPosition - Constants.PLAYER_RADIUS) < GetRight ()) {
 				return gameObject.transform.position.y + MyScreen.ROW_HEIGHT * .95f;
 			}
 		}
@@ -47,14 +47,14 @@ public class UnitWall : UnitController {
 
 	override public bool IsCollisionFromLeft(float xPosition){
 		if (collisionType == UnitType.LeftWall) {
-			return xPosition + 40f <= GetLeft() && xPosition + 40f + 13f > GetLeft();
+			return xPosition + Constants.PLAYER_RADIUS <= GetLeft() && xPosition + Constants.PLAYER_RADIUS + 13f > GetLeft();
 		}
 		return base.IsCollisionFromLeft (xPosition);
 	}
 
 	override public bool IsCollisionFromRight(float xPosition){
 		if (collisionType == UnitType.RightWall) {
-			return xPosition - 40f >= GetRight() && xPosition - 40f - 13f < GetRight();
+			return xPosition - Constants.PLAYER_RADIUS >= GetRight() && xPosition - Constants.PLAYER_RADIUS - 13f < GetRight();
 		}
 		return base.IsCollisionFromRight (xPosition);
 	}

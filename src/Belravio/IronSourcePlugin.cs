@@ -20,15 +20,15 @@ namespace Belravio
             // sized exactly; a null slot would be handed to the SDK. Bit 1 is banner, 2
             // interstitial, 4 rewarded video, so a flag of 5 gives an array of two.
             int n = 0;
-            if ((adTypeFlag & 1) == 1)
+            if ((adTypeFlag & IronSourceModule.AdTypeFlagBanner) == IronSourceModule.AdTypeFlagBanner)
             {
                 n++;
             }
-            if ((adTypeFlag & 2) == 2)
+            if ((adTypeFlag & IronSourceModule.AdTypeFlagInterstitial) == IronSourceModule.AdTypeFlagInterstitial)
             {
                 n++;
             }
-            if ((adTypeFlag & 4) == 4)
+            if ((adTypeFlag & IronSourceModule.AdTypeFlagRewardedVideo) == IronSourceModule.AdTypeFlagRewardedVideo)
             {
                 n++;
             }
@@ -39,19 +39,19 @@ namespace Belravio
             // The three checks below must stay in the same order and use the same bits as the
             // counting above, or idx would run past n or leave empty slots.
             int idx = 0;
-            if ((adTypeFlag & 1) == 1)
+            if ((adTypeFlag & IronSourceModule.AdTypeFlagBanner) == IronSourceModule.AdTypeFlagBanner)
             {
                 var bannerFieldId = AndroidJNI.GetStaticFieldID(adUnitClass, "BANNER", "Lcom/ironsource/mediationsdk/IronSource$AD_UNIT;");
                 var bannerField = AndroidJNI.GetStaticObjectField(adUnitClass, bannerFieldId);
                 AndroidJNI.SetObjectArrayElement(adUnits, idx++, bannerField);
             }
-            if ((adTypeFlag & 2) == 2)
+            if ((adTypeFlag & IronSourceModule.AdTypeFlagInterstitial) == IronSourceModule.AdTypeFlagInterstitial)
             {
                 var interstitialFieldId = AndroidJNI.GetStaticFieldID(adUnitClass, "INTERSTITIAL", "Lcom/ironsource/mediationsdk/IronSource$AD_UNIT;");
                 var interstitialField = AndroidJNI.GetStaticObjectField(adUnitClass, interstitialFieldId);
                 AndroidJNI.SetObjectArrayElement(adUnits, idx++, interstitialField);
             }
-            if ((adTypeFlag & 4) == 4)
+            if ((adTypeFlag & IronSourceModule.AdTypeFlagRewardedVideo) == IronSourceModule.AdTypeFlagRewardedVideo)
             {
                 var rewardedAdFieldId = AndroidJNI.GetStaticFieldID(adUnitClass, "REWARDED_VIDEO", "Lcom/ironsource/mediationsdk/IronSource$AD_UNIT;");
                 var rewardedAdField = AndroidJNI.GetStaticObjectField(adUnitClass, rewardedAdFieldId);
