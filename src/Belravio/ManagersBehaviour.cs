@@ -8,8 +8,7 @@ namespace Belravio
     /// Lazily created host that forwards Unity's application pause, resume and quit callbacks to
     /// every registered CallbackObject.
     /// </summary>
-    public class
-    ManagersBehaviour : MonoBehaviour
+    public class ManagersBehaviour : MonoBehaviour
     {
         public static ManagersBehaviour Instance;
         /// <summary>
@@ -18,11 +17,9 @@ namespace Belravio
         /// </summary>
         static HashSet<CallbackObject> callbackObjects = new HashSet<CallbackObject>();
 
-        static void
-        createBehaviorIfNeed()
+        static void createBehaviorIfNeed()
         {
-            if (
-                Instance != null)
+            if (Instance != null)
                 return;
 
             // Created on first registration and kept across scene loads, so there is at most one
@@ -30,75 +27,58 @@ namespace Belravio
             var gameObject = new GameObject();
             gameObject.name = "~ManagersBehavior";
 
-            DontDestroyOnLoad(
-                gameObject);
+            DontDestroyOnLoad(gameObject);
 
-            Instance = gameObject.AddComponent
-                <ManagersBehaviour>();
+            Instance = gameObject.AddComponent<ManagersBehaviour>();
         }
 
-        public static void
-        RegisterCallbackObject(
-            CallbackObject obj)
+        public static void RegisterCallbackObject(CallbackObject obj)
         {
             ManagersBehaviour.createBehaviorIfNeed();
 
-            callbackObjects.Add(
-                obj);
+            callbackObjects.Add(obj);
         }
 
-        public static void
-        UnRegisterCallbackObject(
-            CallbackObject obj)
+        public static void UnRegisterCallbackObject(CallbackObject obj)
         {
             // Removing an object that was never registered is a no-op, and this does not create
             // the host.
-            callbackObjects.Remove(
-                obj);
+            callbackObjects.Remove(obj);
         }
 
-        void
-        OnApplicationPause(bool
-            pauseStatus)
+        void OnApplicationPause(bool pauseStatus)
         {
             // Every callback loop iterates a ToList snapshot, so a callback that registers or
             // unregisters mid-loop does not break the enumeration.
-            callbackObjects.ToList().ForEach(
-                (o) =>
-                {
-                    Debug.Log(
-                        o);
-                });
+            callbackObjects.ToList().ForEach((o) =>
+            {
+                Debug.Log(o);
+            });
 
             // True means the app is going to background (OnPause); false means it came back
             // (OnResume).
-            if (
-                pauseStatus)
+            if (pauseStatus)
             {
-                callbackObjects.ToList().ForEach(
-                    (o) =>
-                    {
-                        o.OnPause();
-                    });
+                callbackObjects.ToList().ForEach((o) =>
+                {
+                    o.OnPause();
+                });
             }
             else
             {
-                callbackObjects.ToList().ForEach(
-                    (o) =>
-                    {
-                        o.OnResume();
-                    });
+                callbackObjects.ToList().ForEach((o) =>
+                {
+                    o.OnResume();
+                });
             }
         }
 
-        void
-        OnApplicationQuit()
+        void OnApplicationQuit()
         {
-            callbackObjects.ToList().ForEach(
-                (o) =>
-                {
-                    o.OnQuit();
-                });
+            callbackObjects.ToList().ForEach((o) =>
+            {
+                o.OnQuit();
+            });
         }
     }
 }

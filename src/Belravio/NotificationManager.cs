@@ -3,9 +3,7 @@ namespace Belravio
     /// <summary>
     /// Single-module manager for NotificationModule; all behaviour comes from the base class.
     /// </summary>
-    public
-    class NotificationManager : ModuleManagerBase
-        <NotificationManager, NotificationModule>
+    public class NotificationManager : ModuleManagerBase<NotificationManager, NotificationModule>
     {
 
     }
@@ -13,26 +11,21 @@ namespace Belravio
     /// <summary>
     /// No-op NotificationModule whose lifecycle methods all do nothing.
     /// </summary>
-    public
-    class DummyNotificationModule : NotificationModule
+    public class DummyNotificationModule : NotificationModule
     {
-        public
-        void OnInitialize()
+        public void OnInitialize()
         {
         }
 
-        public
-        void OnPause()
+        public void OnPause()
         {
         }
 
-        public
-        void OnResume()
+        public void OnResume()
         {
         }
 
-        public
-        void OnQuit()
+        public void OnQuit()
         {
         }
     }
