@@ -25,7 +25,7 @@ public class CameraController : MonoBehaviour
     // Pan vars
 
     public float CameraPanLerpTime = 1f;
-    private float yLerpTimer = 0f;
+    private float xLerpTimer = 0f;
 
     // Jump Powerup Vars
     private float powerupGrowTimer = 0f;
@@ -164,12 +164,12 @@ public class CameraController : MonoBehaviour
             // the player, so later floors lerp back to it.
             defaultLockedPositionX = newCameraPosition.x = currentFloorController.GetCenterOfPlatform(playerPos.x);
         }
-        else if(currentPos.x != defaultLockedPositionX && yLerpTimer < 1)
+        else if(currentPos.x != defaultLockedPositionX && xLerpTimer < 1)
         {
-            // yLerpTimer is shared by every pan mode and must be reset to 0 before a new pan
+            // xLerpTimer is shared by every pan mode and must be reset to 0 before a new pan
             // starts, otherwise the pan snaps or does not move.
-            yLerpTimer += Time.deltaTime / CameraPanLerpTime;
-            currentPos.x = Mathf.Lerp(currentPos.x, defaultLockedPositionX, yLerpTimer);
+            xLerpTimer += Time.deltaTime / CameraPanLerpTime;
+            currentPos.x = Mathf.Lerp(currentPos.x, defaultLockedPositionX, xLerpTimer);
         }
 
         return currentPos;
@@ -178,12 +178,12 @@ public class CameraController : MonoBehaviour
     private Vector3 updatePan(Vector3 currentPos, Vector3 playerPos)
     {
         // LerpX
-        if (yLerpTimer < 1)
+        if (xLerpTimer < 1)
         {
-            yLerpTimer += Time.deltaTime / CameraPanLerpTime;
+            xLerpTimer += Time.deltaTime / CameraPanLerpTime;
             // Lerp starts from the current x each step, so the approach eases out faster than the
             // timer alone suggests.
-            currentPos.x = Mathf.Lerp(currentPos.x, newCameraPosition.x, yLerpTimer);
+            currentPos.x = Mathf.Lerp(currentPos.x, newCameraPosition.x, xLerpTimer);
         }
         else
         {
@@ -211,14 +211,14 @@ public class CameraController : MonoBehaviour
 
     
         // Follow uses a 3 s ramp instead of CameraPanLerpTime.
-        yLerpTimer += Time.deltaTime / 3f;
+        xLerpTimer += Time.deltaTime / 3f;
             
         bool isMovingRight = playerController.IsMovingRight();
         
         // Locked
         if ((followLeftLocked && isMovingRight) || (followRightLocked && !isMovingRight))
         {
-            yLerpTimer = 0f;
+            xLerpTimer = 0f;
             return currentPos;
         }
         else if (isMovingRight && !followLeftLocked)
@@ -240,9 +240,9 @@ public class CameraController : MonoBehaviour
         float newPosX = isMovingRight ? 150 : -150;
 
         // LerpX
-        if (yLerpTimer < 1)
+        if (xLerpTimer < 1)
         {
-            currentPos.x = Mathf.Lerp(currentPos.x, playerPos.x + newPosX, yLerpTimer);
+            currentPos.x = Mathf.Lerp(currentPos.x, playerPos.x + newPosX, xLerpTimer);
         }
         else
         {
@@ -260,7 +260,7 @@ public class CameraController : MonoBehaviour
         // retargets and restarts the timer.
         if(Mathf.Abs(centerX - newCameraPosition.x) > 3f)
         {
-            yLerpTimer = 0;
+            xLerpTimer = 0;
             newCameraPosition.x = centerX;
         }
 
@@ -429,7 +429,7 @@ public class CameraController : MonoBehaviour
             || FloorManager.IsNextFloorSafetyZone(floor)
             || cameraMovement != CameraMovement.FOLLOW)
         {
-            yLerpTimer = 0f;
+            xLerpTimer = 0f;
         }
 
         currentFloorController = floor;

@@ -61,7 +61,7 @@ public class GameCanvasController : MonoBehaviour
 		ButtonSE.onClick.AddListener (ButtonSeClicked);
 		ButtonNoAds.onClick.AddListener (ButtonNoAdsClicked);
 		ButtonVibration.onClick.AddListener (ButtonVibrationClicked);
-		ButtonBoostStart.onClick.AddListener (ButtonSuperStartClicked);
+		ButtonBoostStart.onClick.AddListener (ButtonBoostStartClicked);
 		// revisit when restore purchases is available
 		ButtonRestorePurchases.gameObject.SetActive (false);
 
@@ -148,7 +148,7 @@ public class GameCanvasController : MonoBehaviour
 		SettingsModel.Instance.BgmOn.Value = !SettingsModel.Instance.BgmOn.Value;
 	}
 
-	void ButtonSuperStartClicked()
+	void ButtonBoostStartClicked()
 	{
 		if (Constants.DEBUG_FREE_BOOST_START) {
 			// The debug flag skips the ad and acts as if a video was watched and rewarded.

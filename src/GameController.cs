@@ -44,7 +44,7 @@ public class GameController : MonoBehaviour
     int maxFloor;
     int levelCounter;
     float preGameOverTimer;
-    float taldaNorTime;
+    float gameStartTime;
     /// <summary>
     /// Static, so the last run's play time stays readable after the game over.
     /// </summary>
@@ -329,9 +329,9 @@ public class GameController : MonoBehaviour
         if ((preGameOverTimer > .5f) || (Mathf.Abs(playerPosition.x - cameraPosition.x) > 800f) || ((cameraPosition.y - playerPosition.y) > 1100f))
         {
             UnlockManager.Instance.IncrementPlayCount();
-            // Play time is measured from taldaNorTime, which ResetGame sets at the start of each
+            // Play time is measured from gameStartTime, which ResetGame sets at the start of each
             // run.
-            GamePlayTime = Time.realtimeSinceStartup - taldaNorTime;
+            GamePlayTime = Time.realtimeSinceStartup - gameStartTime;
             preGameOverTimer = 0f;
 
             // With no continue left, the game over canvas shows while GAME_OVER_ACHIEVEMENTS waits
@@ -574,7 +574,7 @@ public class GameController : MonoBehaviour
     // instantReset parameter used for leaderboard trophy tracking
     public void ResetGame(bool instantReset)
     {
-        taldaNorTime = Time.realtimeSinceStartup;
+        gameStartTime = Time.realtimeSinceStartup;
         updateHighscore(maxFloor);
 
         // If the top screen is visible, show it again

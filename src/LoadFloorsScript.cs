@@ -10,8 +10,8 @@ public class LoadFloorsScript
 
     public static Level LoadLevelFromFile(string fileName)
     {
-        var sr = Resources.Load(fileName) as TextAsset;
-        var level = sr.text;
+        var textAsset = Resources.Load(fileName) as TextAsset;
+        var level = textAsset.text;
 
         return ParseFloors(level);
     }
@@ -245,25 +245,25 @@ public class LoadFloorsScript
             resizableSize = -1;
         }
 
-        Level level2 = new Level(floors);
-        level2.DualFloor = dualFloor;
-        level2.Transition = transition;
-        level2.RegularTransition = regularTransition;
+        Level parsedLevel = new Level(floors);
+        parsedLevel.DualFloor = dualFloor;
+        parsedLevel.Transition = transition;
+        parsedLevel.RegularTransition = regularTransition;
         // Follow-camera and dual-floor levels extend past the visible screen.
-        level2.Offscreen = camera == CameraMovement.FOLLOW || level2.DualFloor;
-        level2.ResizableCount = levelResizableSize;
-        level2.MinimumResizableSize = minimumResizableSize;
-        level2.PanAmount = panAmount;
-        level2.PanLeftRightAmount = panLeftRightData;
-        level2.GondolaLeftData = gondolaLeftData;
-        level2.GondolaRightData = gondolaRightData;
-        level2.Mirror = mirror;
-        level2.MirrorCopy = mirrorCopy;
-        level2.Starter = starter;
-        level2.GondolaLevel = gondolaLevel;
-        level2.AfterDualFloor = afterDual;
-        level2.JumpPowerup = jumpPowerup;
-        level2.MaxFloor = maxFloor;
+        parsedLevel.Offscreen = camera == CameraMovement.FOLLOW || parsedLevel.DualFloor;
+        parsedLevel.ResizableCount = levelResizableSize;
+        parsedLevel.MinimumResizableSize = minimumResizableSize;
+        parsedLevel.PanAmount = panAmount;
+        parsedLevel.PanLeftRightAmount = panLeftRightData;
+        parsedLevel.GondolaLeftData = gondolaLeftData;
+        parsedLevel.GondolaRightData = gondolaRightData;
+        parsedLevel.Mirror = mirror;
+        parsedLevel.MirrorCopy = mirrorCopy;
+        parsedLevel.Starter = starter;
+        parsedLevel.GondolaLevel = gondolaLevel;
+        parsedLevel.AfterDualFloor = afterDual;
+        parsedLevel.JumpPowerup = jumpPowerup;
+        parsedLevel.MaxFloor = maxFloor;
 
         // Size counts the bottom floor's solid units; Empty and JumpPowerup cells are ignored.
         int size = 0;
@@ -279,9 +279,9 @@ public class LoadFloorsScript
                     break;
             }
         }
-        level2.Size = size;
+        parsedLevel.Size = size;
 
-        return level2;
+        return parsedLevel;
     }
 
     /// <summary>

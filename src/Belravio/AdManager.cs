@@ -43,7 +43,7 @@ namespace Belravio {
 		/// Builds the full-screen "Loading .." overlay once. Text size is the screen width over 15,
 		/// e.g. 1080 px wide gives 72. Alpha 204 of 255 is about 80% opaque black.
 		/// </summary>
-		private static AndroidJavaRunnable fr = new AndroidJavaRunnable(() => {
+		private static AndroidJavaRunnable createLoadingViewRunnable = new AndroidJavaRunnable(() => {
 			float textSize = NativeUtilsPlugin.GetWidth() / 15f;
 			jFrameLayout = new AndroidJavaObject("android.widget.FrameLayout", jActivity);
 			AndroidJavaObject jTextView = new AndroidJavaObject("android.widget.TextView", jActivity);
@@ -61,7 +61,7 @@ namespace Belravio {
 			jActivity.Call("addContentView", jFrameLayout, jLayoutParams);
 		});
 		
-		private static AndroidJavaRunnable fs;
+		private static AndroidJavaRunnable showLoadingViewRunnable;
 		
 		/// <summary>
 		/// The first call creates the overlay and later calls only make it visible again. The flag
@@ -73,18 +73,18 @@ namespace Belravio {
 			}
 			
 			if (jFrameLayout == null) {
-				jActivity.Call("runOnUiThread", fr);
+				jActivity.Call("runOnUiThread", createLoadingViewRunnable);
 			} else {
-				fs = new AndroidJavaRunnable(() => {
+				showLoadingViewRunnable = new AndroidJavaRunnable(() => {
 					jFrameLayout.Call("setVisibility", viewVisible);
 				});
-				jActivity.Call("runOnUiThread", fs);
+				jActivity.Call("runOnUiThread", showLoadingViewRunnable);
 			}
 			
 			isLoadingViewShowing = true;
 		}
 		
-		private static AndroidJavaRunnable ft = new AndroidJavaRunnable(() => {
+		private static AndroidJavaRunnable hideLoadingViewRunnable = new AndroidJavaRunnable(() => {
 			if (jFrameLayout != null) {
 				jFrameLayout.Call("setVisibility", viewGone);
 			}
@@ -94,7 +94,7 @@ namespace Belravio {
 		/// The flag clears right away even though the overlay is hidden later on the UI thread.
 		/// </summary>
 		private static void hideLoadingView() {
-			jActivity.Call("runOnUiThread", ft);
+			jActivity.Call("runOnUiThread", hideLoadingViewRunnable);
 			
 			isLoadingViewShowing = false;
 		}

@@ -40,14 +40,14 @@ namespace LocalizedText
 				return;
 			}
 
-			var currentSystemLanguageOfVoiceOver = Application.systemLanguage;
+			var currentSystemLanguage = Application.systemLanguage;
 			var textSet = SingletonTextSet.Instance;
-			if (textSet.CurrentSystemLanguage == currentSystemLanguageOfVoiceOver)
+			if (textSet.CurrentSystemLanguage == currentSystemLanguage)
 			{
 				return;
 			}
 
-			textSet.CurrentSystemLanguage = currentSystemLanguageOfVoiceOver;
+			textSet.CurrentSystemLanguage = currentSystemLanguage;
 		}
 	}
 }
