@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>
-/// Jobs 4, 7, 10 and 16: continue, boost start, remove ads and restore, banner, interstitials
+/// Continue, boost start, remove ads and restore, banner, interstitials
 /// and analytics; AdManager's rules and UnityIAPModule's results.
 /// </summary>
 public class AdsAndPurchaseTests

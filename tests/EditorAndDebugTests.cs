@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 17 and 18: the level editor and debug mode.
+/// The level editor and debug mode.
 /// </summary>
 public class EditorAndDebugTests
 {

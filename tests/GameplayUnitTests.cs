@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 8: the units and floor effects, and the rules they rest on.
+/// The units and floor effects, and the rules they rest on.
 /// </summary>
 public class GameplayUnitTests
 {

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 9, 13, 14, 15 and 19: settings, save and load, texts by language, the review prompt and
+/// Settings, save and load, texts by language, the review prompt and
 /// the library calls.
 /// </summary>
 public class SaveSettingsAndTextTests

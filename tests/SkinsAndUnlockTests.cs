@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 11 and 12: the skins screen and unlocks, with the unlock thresholds.
+/// The skins screen and unlocks, with the unlock thresholds.
 /// </summary>
 public class SkinsAndUnlockTests
 {

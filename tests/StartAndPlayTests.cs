@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 1, 2, 3, 5 and 6: start, play, falls, pause and resume, restart and next level.
+/// Start, play, falls, pause and resume, restart and next level.
 /// </summary>
 public class StartAndPlayTests
 {
