@@ -326,8 +326,7 @@ public class CameraController : MonoBehaviour
         // Timer runs at double speed and is halved in the lerp, so the fraction equals elapsed
         // seconds; Mathf.Lerp clamps past 1.
         powerupGrowTimer += Time.deltaTime * 2f;
-        float x = Mathf.Lerp(powerupXStartPos, playerPos.x, powerupGrowTimer / 2f);
-        currentPos.x = x;
+        currentPos.x = Mathf.Lerp(powerupXStartPos, playerPos.x, powerupGrowTimer / 2f);
 
         return currentPos;
     }
@@ -337,8 +336,7 @@ public class CameraController : MonoBehaviour
         powerupShrinkTimer += Time.deltaTime * 2f;
         // Shrinking continues from where growing stopped, so x does not jump back toward the
         // start.
-        float x = Mathf.Lerp(powerupXStartPos, playerPos.x, powerupShrinkTimer / 2f + powerupGrowTimer / 2f);
-        currentPos.x = x;
+        currentPos.x = Mathf.Lerp(powerupXStartPos, playerPos.x, powerupShrinkTimer / 2f + powerupGrowTimer / 2f);
 
         return currentPos;
     }

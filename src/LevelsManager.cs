@@ -70,7 +70,6 @@ public class LevelsManager
         gondolaCounter = splitCounter = offscreenCounter = jumpCounter = 0;
         offscreenCounter = 3;
         jumpCounter = Constants.MINIMUM_JUMP_POWERUP;
-        jumpCounter = Constants.MINIMUM_JUMP_POWERUP;
     }
 
 

@@ -619,8 +619,7 @@ public class PlayerController : MonoBehaviour
                     // Height needed to rise one row plus 50 above the floor, less the height
                     // already above its bottom wall, from v = √(2·d·-g).
                     float distance = MyScreen.ROW_HEIGHT + 50 - (transform.position.y - currentFloor.GetBottomWallPos());
-                    float speedY = Mathf.Sqrt(distance * 2 * -GRAVITY);
-                    speed.y = speedY;
+                    speed.y = Mathf.Sqrt(distance * 2 * -GRAVITY);
                     nextFloor = floorManager.GetFloor(currentFloor.FloorNumber + 1);
                     lastJumpFloor = currentFloor.FloorNumber;
                     speedJumpFloor = nextFloor;
@@ -643,8 +642,7 @@ public class PlayerController : MonoBehaviour
                     lastJumpFloor = speedJumpFloor.FloorNumber;
                     speedJumpFloor = floorManager.GetFloor(speedJumpFloor.FloorNumber + 1);
                     float distance = speedJumpFloor.GetBottomWallPos() + 50 - transform.position.y;
-                    float speedY = Mathf.Sqrt(distance * 2 * -GRAVITY);
-                    speed.y = speedY;
+                    speed.y = Mathf.Sqrt(distance * 2 * -GRAVITY);
                     gameController.SetFloor(nextFloor, currentPos.x);
                     performJump(consecutiveJumpCount++);
                 }
@@ -778,8 +776,7 @@ public class PlayerController : MonoBehaviour
     {
         // Skips growing and shrinking and flies straight to floor 800, then aims one row above it
         // like a normal power-up jump.
-        int distance = 800;
-        powerupJumpToFloorNumber = distance;
+        powerupJumpToFloorNumber = 800;
         powerupJumpTimer = 0;
         ParticleSystemObject.SetActive(true);
         currentState = State.POWERUP_JUMP;
@@ -796,9 +793,9 @@ public class PlayerController : MonoBehaviour
         Debug.Log("jumptoposition: " + jumpToPosition);
         powerupJumpTimer = 0;
         AudioManager.Instance.PlaySE(SE.se_game_boost);
-        float distanceTmp = (jumpToPosition.y - transform.position.y) + MyScreen.ROW_HEIGHT;
-        speed.y = Mathf.Sqrt(distanceTmp * 2.0f * -GRAVITY);
-        powerupJumpJumpingTime = 2 * distanceTmp / speed.y;
+        float distance = (jumpToPosition.y - transform.position.y) + MyScreen.ROW_HEIGHT;
+        speed.y = Mathf.Sqrt(distance * 2.0f * -GRAVITY);
+        powerupJumpJumpingTime = 2 * distance / speed.y;
         powerupJumpLeftDirection = jumpToPosition.x < powerupJumpStartPosition.x;
     }
 
@@ -813,9 +810,9 @@ public class PlayerController : MonoBehaviour
         boostToFloor = Helper.GetBoostStartFloorNumber(UnlockManager.Instance.gameData.HighScore);
         // Aims half a row into the target floor's row, measured from the ball's current height.
         boostToPositionY = transform.position.y + boostToFloor * MyScreen.ROW_HEIGHT + MyScreen.ROW_HEIGHT * 0.5f;
-        float distanceTmp = (boostToPositionY - transform.position.y);
-        speed.y = Mathf.Sqrt(distanceTmp * 2.0f * -GRAVITY);
-        powerupJumpJumpingTime = 2 * distanceTmp / speed.y;
+        float distance = (boostToPositionY - transform.position.y);
+        speed.y = Mathf.Sqrt(distance * 2.0f * -GRAVITY);
+        powerupJumpJumpingTime = 2 * distance / speed.y;
     }
 
     public void EndBoostStart()

@@ -92,8 +92,7 @@ public class PoolManager : MonoBehaviour {
 
 	class UnitGondolaPool : ObjectPool<Poolable>{
 		protected override Poolable CreateInstance(){
-			UnitGondola unitGondola = Instantiate (PoolManager.Instance.UnitGondolaPrefab);
-			return unitGondola;
+			return Instantiate (PoolManager.Instance.UnitGondolaPrefab);
 		}
 	}
 

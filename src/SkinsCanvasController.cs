@@ -63,7 +63,7 @@ public class SkinsCanvasController : MonoBehaviour
 	public void InitItems()
 	{
 		foreach (var ball in BallList.Balls) {
-			GameObject go = (GameObject)Instantiate (BallSkinPrefab);
+			GameObject go = Instantiate (BallSkinPrefab);
 			// Clones go under the prefab's own parent, so the prefab must sit inside its scroll
 			// content; it is left as the template.
 			go.transform.SetParent (BallSkinPrefab.transform.parent);
@@ -71,7 +71,7 @@ public class SkinsCanvasController : MonoBehaviour
 		}
 
 		foreach (var background in BackgroundList.Backgrounds) {
-			GameObject go = (GameObject)Instantiate (BackgroundSkinPrefab);
+			GameObject go = Instantiate (BackgroundSkinPrefab);
 			go.transform.SetParent (BackgroundSkinPrefab.transform.parent);
 			go.GetComponent<BackgroundSkinController> ().Init (background);
 		}

@@ -64,10 +64,9 @@ public class UnlockManager : MonoBehaviour
 		}
 
 		// mark as logged in today
-		DateTime n = DateTime.Now;
 		// This has to come after both checks above, because they compare against the previous
 		// login.
-		gameData.LastLoginDateTime = n.ToBinary ();
+		gameData.LastLoginDateTime = DateTime.Now.ToBinary ();
 	}
 
 	/// <summary>
@@ -116,8 +115,7 @@ public class UnlockManager : MonoBehaviour
 		// Whole days since first login, rounded down and padded to at least three digits: 2.9 days
 		// gives "day_002", 1234 days gives "day_1234".
 		int day = (int)DateTime.Now.Subtract (init).TotalDays;
-		string s = "day_" + day.ToString ("D3");
-		return s;
+		return "day_" + day.ToString ("D3");
 	}
 
 	private void dialogClosedCallback()
