@@ -31,7 +31,7 @@ public class UnitGondola : UnitController, SpecialUnitInterface {
 	/// </summary>
 	public void init(int currentFloor, List<int> jumpData){
 		// Negative floors would give a wrong block because % keeps the sign.
-		this.maxFloor = (10 - (currentFloor % 10) - 1) + currentFloor;
+		this.maxFloor = (Constants.SAFETY_INCREMENT - (currentFloor % Constants.SAFETY_INCREMENT) - 1) + currentFloor;
 		this.startFloor = this.currentFloor = currentFloor;
 		this.jumpData = jumpData;
 
