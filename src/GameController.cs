@@ -477,7 +477,7 @@ public class GameController : MonoBehaviour
             // floors more than 20 below the current one are returned to the pool.
             if ((newFloor != null) && ((floorManager.GetMaxFloorNumber() - newFloor.FloorNumber) < Constants.CREATE_FLOOR_COUNT))
             {
-                appendfloors();
+                appendFloors();
             }
             else
             {
@@ -774,7 +774,7 @@ public class GameController : MonoBehaviour
         ResetGame(false);
     }
 
-    void appendfloors()
+    void appendFloors()
     {
         floorManager.AutoAppendFloors();
     }
