@@ -11,7 +11,7 @@ public class PlayUIButtonSound : MonoBehaviour
 	void Start () {
 		this.GetComponent<Button> ().onClick.AddListener (() =>
 			{
-				ManagerBase<AudioManager>.Instance.PlaySE(Belravio.Audio.SE.se_game_selectbutton);
+				ManagerBase<AudioManager>.Instance.PlaySE(SE.se_game_selectbutton);
 			});
 	}
 }

@@ -71,7 +71,7 @@ public class PlayerController : MonoBehaviour
     /// Indexed by the number of chained jumps since the last landing; jumps past the last entry
     /// keep playing the last sound.
     /// </summary>
-    private static readonly Belravio.Audio.SE[] consecutiveJumpSoundEffects = new Belravio.Audio.SE[]
+    private static readonly SE[] consecutiveJumpSoundEffects = new SE[]
     {
         SE.se_game_jump_0, SE.se_game_jump_1, SE.se_game_jump_2, SE.se_game_jump_3, SE.se_game_jump_4,
         SE.se_game_jump_5, SE.se_game_jump_6, SE.se_game_jump_7,

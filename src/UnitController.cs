@@ -26,7 +26,8 @@ public abstract class UnitController : Poolable {
 	}
 
 	/// <summary>
-	/// Hit only within a 13-unit band just past the edge, with the ball's half-width taken as 40.
+	/// Hit only within a 13-unit band just past the edge, with the ball's half-width taken as
+	/// PLAYER_RADIUS.
 	/// </summary>
 	public virtual bool IsCollisionFromLeft(float xPosition){
 		return xPosition + Constants.PLAYER_RADIUS <= GetRight() && xPosition + Constants.PLAYER_RADIUS + 13f > GetRight();
